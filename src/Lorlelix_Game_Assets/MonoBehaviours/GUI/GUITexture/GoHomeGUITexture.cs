@@ -1,0 +1,23 @@
+using UnityEngine;
+using System.Collections;
+
+[ExecuteInEditMode]
+public class GoHomeGUITexture : MonoBehaviour {
+
+	private string device = "iPad";
+	
+	void OnMouseUp() {
+		if (audio) {
+	        audio.Play();
+	    }
+		
+		StartCoroutine("WaitForSound");
+	}
+	
+	IEnumerator WaitForSound() {
+		device = PlayerPrefs.GetString("device", "iPad");
+		
+		Application.LoadLevel("MenuHome" + device);
+		yield break;
+	}
+}
