@@ -60,7 +60,9 @@ public class GotoSectionButton : MonoBehaviour {
 			if(audio != null) {
 				audio.Play();
 			}
-			if(gotoSection != null && gotoSection != string.Empty) {
+			if(usernameGO != null && passwordGO != null)
+				StartCoroutine(Login(usernameGO.GetComponent<InputTextField>().inputText, passwordGO.GetComponent<InputTextField>().inputText));
+			else if(gotoSection != null && gotoSection != string.Empty) {
 				if(!Application.loadedLevelName.ToLower().Contains("settings")) {
 					PlayerPrefs.SetString("from", Application.loadedLevelName);
 				}
@@ -228,6 +230,8 @@ public class GotoSectionButton : MonoBehaviour {
 		   PlayerPrefs.SetString("device", "SP");
 		   PlayerPrefs.Save();
 		}
+		if(autoLogin && PlayerPrefs.GetString("username", string.Empty).Length > 0)
+			StartCoroutine(Login(PlayerPrefs.GetString("username", string.Empty), PlayerPrefs.GetString("password", string.Empty)));
 	}
 	
 }
