@@ -1,5 +1,5 @@
-// Stand-in for the game's server (lorlelix.php, contest.php): answers the wire format of
-// /work/shared/protocol.md from what it is sent and its in-memory state, plus blank PNG avatars.
+// Stand-in for the game's server (lorlelix.php, contest.php): answers the wire format the game's scripts read,
+// computed from what it is sent and its in-memory state, plus blank PNG pictures for the avatars.
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;

@@ -86,6 +86,14 @@ namespace Prime31
 		}
 	}
 
+	// the plug-in answers a request through UnitySendMessage: on the next frame, after the call that asked has returned
+	class RequestAnswer : MonoBehaviour
+	{
+		Action answer;
+		internal static void Later(Action answer) { GameObject go = new GameObject("Prime31Answer"); DontDestroyOnLoad(go); go.AddComponent<RequestAnswer>().answer = answer; }
+		void Update() { Destroy(gameObject); answer(); }
+	}
+
 	public static class TwitterAndroidManager
 	{
 		public static event Action<string> loginDidSucceedEvent;
@@ -131,9 +139,9 @@ namespace Prime31
 		public static void performRequest(string methodType, string path, Dictionary<string, string> parameters)
 		{
 			if (path == "/1.1/users/show.json" && parameters["screen_name"] == screenName)
-				TwitterAndroidManager.RequestSucceeded(new ResponseTable { { "id_str", accountId }, { "screen_name", screenName }, { "profile_image_url", imageUrl } });
+				RequestAnswer.Later(() => TwitterAndroidManager.RequestSucceeded(new ResponseTable { { "id_str", accountId }, { "screen_name", screenName }, { "profile_image_url", imageUrl } }));
 			else
-				TwitterAndroidManager.RequestFailed("unknown request " + path);
+				RequestAnswer.Later(() => TwitterAndroidManager.RequestFailed("unknown request " + path));
 		}
 
 		// the same text twice in a row is refused as a duplicate
@@ -141,7 +149,7 @@ namespace Prime31
 		{
 			bool duplicate = status == lastStatus;
 			lastStatus = status;
-			TwitterAndroidManager.RequestSucceeded(duplicate ? new ResponseTable { { "message", "Status is a duplicate." } } : new ResponseTable { { "message", status }, { "text", status } });
+			RequestAnswer.Later(() => TwitterAndroidManager.RequestSucceeded(duplicate ? new ResponseTable { { "message", "Status is a duplicate." } } : new ResponseTable { { "message", status }, { "text", status } }));
 		}
 
 		public static bool isLoggedIn() { return loggedIn; }

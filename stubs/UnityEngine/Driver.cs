@@ -125,7 +125,7 @@ namespace UnityEngine
 			}
 			foreach (Object o in destroyQueue.ToArray())
 			{
-				if (o is GameObject go) go.DestroyNow();
+				if (o is GameObject go && !go.destroyed) go.DestroyNow();
 				else if (o is Component c && !c.destroyed) { c.destroyed = true; c.gameObject.components.Remove(c); }
 			}
 			destroyQueue.Clear();

@@ -66,6 +66,8 @@ namespace UnityEngine
 
 		void Activation(bool on)
 		{
+			foreach (AudioSource a in components.OfType<AudioSource>())
+				if (on && a.playOnAwake && a.clip != null) a.Play();
 			foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToArray())
 			{
 				if (on) b.Wake(); else b.Sleep();

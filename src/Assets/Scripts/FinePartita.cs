@@ -197,6 +197,11 @@ public class FinePartita : MonoBehaviour
         {
             this.palliniP1[0].texture = pallinoTextureYellow;
             this.palliniP2[0].texture = pallinoTextureYellow;
+            if ((user1 && User1Time != 0) || (!user1 && User2Time != 0))
+            {
+                this.waitingTexture.gameObject.SetActive(true);
+                this.playButton.gameObject.SetActive(false);
+            }
             currentTrack = int.Parse(dictionary[ElencoSfide.FIELD_TRACK0]);
             currentTrackVerse = int.Parse(dictionary[ElencoSfide.FIELD_TRACK_VERSE0]);
             currentTrackSky = int.Parse(dictionary[ElencoSfide.FIELD_TRACK_SKY0]);

@@ -20,11 +20,11 @@ public class AudioSlider : MonoBehaviour {
 		}
 	}
 	
-	// a press inside the slider takes it, then the value follows the finger from 0 (left) to 1 (right)
+	// a press on the slider's row takes it, then the value follows the finger: 0 at its left end or before, 1 at its right end or after
 	void Slide(Vector2 screenPosition, bool pressed) {
 		Vector2 point = new Vector2(screenPosition.x, Screen.height - screenPosition.y);
 		if(pressed) {
-			dragging = dims.Contains(point);
+			dragging = point.y >= dims.y && point.y < dims.y + dims.height;
 		}
 		if(!dragging) {
 			return;
