@@ -31,9 +31,12 @@ namespace Prime31
 
 		static FacebookManager()
 		{
-			Driver.onReset += () => sessionOpenedEvent = reauthorizationSucceededEvent = null;
-			Driver.onReset += () => reauthorizationFailedEvent = graphRequestFailedEvent = null;
-			Driver.onReset += () => graphRequestCompletedEvent = null;
+			Driver.onReset += () =>
+			{
+				sessionOpenedEvent = reauthorizationSucceededEvent = null;
+				reauthorizationFailedEvent = graphRequestFailedEvent = null;
+				graphRequestCompletedEvent = null;
+			};
 		}
 
 		internal static void SessionOpened() { sessionOpenedEvent?.Invoke(); }
