@@ -15,7 +15,6 @@ public class TrophyManagement : MonoBehaviour {
 	private string url = string.Empty;
 	
 	private static TrophyManagement instance = null;
-	public static TrophyManagement Instance { get { return instance; } }
 	
 	void Awake() {
 		if (instance != null && instance != this) {

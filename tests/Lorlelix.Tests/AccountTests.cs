@@ -150,6 +150,11 @@ public class AccountTests : GameTest
 		Driver.Frame();
 		Assert.Equal("MenuHomeiPad", Application.loadedLevelName);
 		Assert.Equal(2, server.requests.Count(r => r.Contains("o=login&u=mario&p=password1")));
+		Screen.width = 800;
+		Screen.height = 480;
+		Driver.Load("MenuFirstScreenSceneiPad");
+		Driver.Frame();
+		Assert.Equal("MenuHomeSP", Application.loadedLevelName);
 	}
 
 	[Fact]

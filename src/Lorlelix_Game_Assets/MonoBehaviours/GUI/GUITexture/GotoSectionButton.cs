@@ -230,6 +230,7 @@ public class GotoSectionButton : MonoBehaviour {
 		   PlayerPrefs.SetString("device", "SP");
 		   PlayerPrefs.Save();
 		}
+		device = PlayerPrefs.GetString("device", "iPad");
 		if(autoLogin && PlayerPrefs.GetString("username", string.Empty).Length > 0)
 			StartCoroutine(Login(PlayerPrefs.GetString("username", string.Empty), PlayerPrefs.GetString("password", string.Empty)));
 	}
