@@ -38,7 +38,7 @@ public class TrophyList : MonoBehaviour {
 			string tvalue = string.Empty;
 			if(i ==0 )
 			{
-				tvalue = PlayerPrefs.GetInt(objectName,0) + string.Empty;
+				tvalue = PlayerPrefs.GetInt(objectName,0) > 0 ? PlayerPrefs.GetInt(objectName,0) + string.Empty : "no";
 			}
 			else
 			{
@@ -77,7 +77,7 @@ public class TrophyList : MonoBehaviour {
 			}
 			else
 			{
-				status = string.Empty;
+				status = "no";
 			}
 			
 			counter ++;

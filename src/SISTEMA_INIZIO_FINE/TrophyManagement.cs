@@ -8,7 +8,7 @@ public class TrophyManagement : MonoBehaviour {
 	
 	public bool debug = false;
 	
-	private string server = "http://www.game-server.example";
+	private string server = "https://www.game-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "trophies&u=";
@@ -57,8 +57,9 @@ public class TrophyManagement : MonoBehaviour {
 		if(server == string.Empty)
 			server = PlayerPrefs.GetString("server", debugserver);
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user");
-		url += "&p=" + PlayerPrefs.GetString("password", "nopass");
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
 		url += "&t0=" + PlayerPrefs.GetInt("t0", 0);
 		
 		for(int i = 1; i <= trophies.Length; i++) {
@@ -67,7 +68,7 @@ public class TrophyManagement : MonoBehaviour {
 		
 		Debug.Log("Sending trophies of " + PlayerPrefs.GetString("username", "no_user"));
 		
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www;
 		
 		if(www.error != null || string.IsNullOrEmpty(www.text)) {

@@ -25,7 +25,7 @@ public class ChangeCamera : MonoBehaviour
 			}		
 		}//end for
 		
-			if(Input.GetMouseButtonUp(0))
+			if(Input.GetMouseButtonUp(0) && cameraButton.texture != null && cameraButton.HitTest( Input.mousePosition ))
 			{
 				
 				controller.NextCamera();

@@ -43,7 +43,7 @@ public class TextureCroppable : MonoBehaviour
 			position.width = Screen.width;
 			position.x = 0;
 			position.y = 0;
-			position.height = position.width * (1 / ((texture.width * 1f) / (texture.height * 1f))) ;
+			if (texture != null) position.height = position.width * (1 / ((texture.width * 1f) / (texture.height * 1f))) ;
 			
 			if (alighToMiddle)
 			{ 

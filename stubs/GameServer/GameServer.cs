@@ -1,5 +1,6 @@
 // Stand-in for the game's server (lorlelix.php, contest.php): answers the wire format the game's scripts read,
-// computed from what it is sent and its in-memory state, plus blank PNG pictures for the avatars.
+// computed from what it is sent (the query, and the form body of a POST) and its in-memory state, plus blank PNG
+// pictures for the avatars.
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
@@ -92,6 +93,9 @@ public class GameServer
 			int qmark = raw.IndexOf('?');
 			string path = qmark < 0 ? raw : raw.Substring(0, qmark);
 			Dictionary<string, string> q = ParseQuery(qmark < 0 ? "" : raw.Substring(qmark + 1));
+			using (StreamReader form = new StreamReader(ctx.Request.InputStream))
+				foreach (KeyValuePair<string, string> field in ParseQuery(form.ReadToEnd()))
+					q[field.Key] = field.Value;
 			byte[] body;
 			if (path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
 			{

@@ -113,7 +113,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioClip : Object { }
+	public class AudioClip : Object
+	{
+		public float length;
+	}
 
 	public class AudioSource : Behaviour
 	{

@@ -1,5 +1,6 @@
-// Stand-in for the Unity 4 engine (UnityEngine): WWW as a real HTTP GET. When the environment variable WWW_REDIRECT
-// holds a base address (http://127.0.0.1:PORT), every request goes there with its path and query kept.
+// Stand-in for the Unity 4 engine (UnityEngine): WWW as a real HTTP GET, or a POST of a WWWForm's fields. When the
+// environment variable WWW_REDIRECT holds a base address (http://127.0.0.1:PORT), every request goes there with its path
+// and query kept.
 using System;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -16,12 +17,15 @@ namespace UnityEngine
 		public string error;
 		public byte[] bytes = new byte[0];
 
-		public WWW(string url)
+		public WWW(string url) : this(url, null) { }
+
+		public WWW(string url, WWWForm form)
 		{
 			this.url = url;
 			try
 			{
-				using (HttpResponseMessage response = client.GetAsync(Address(url)).GetAwaiter().GetResult())
+				using (HttpResponseMessage response = (form == null ? client.GetAsync(Address(url))
+					: client.PostAsync(Address(url), new StringContent(form.fields.ToString(), Encoding.UTF8, "application/x-www-form-urlencoded"))).GetAwaiter().GetResult())
 				{
 					bytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
 					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -45,6 +49,8 @@ namespace UnityEngine
 			return redirect.TrimEnd('/') + (path < 0 ? "/" : url.Substring(path));
 		}
 
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+
 		public string text { get { return error != null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
 
 		public Texture2D texture
@@ -57,5 +63,17 @@ namespace UnityEngine
 		}
 
 		public void Dispose() { }
+	}
+
+	// the fields of a POST request, form-encoded
+	public class WWWForm
+	{
+		internal readonly StringBuilder fields = new StringBuilder();
+
+		public void AddField(string fieldName, string value)
+		{
+			if (fields.Length > 0) fields.Append('&');
+			fields.Append(WWW.EscapeURL(fieldName)).Append('=').Append(WWW.EscapeURL(value));
+		}
 	}
 }

@@ -145,11 +145,14 @@ public class AccountTests : GameTest
 		Assert.Equal("MenuHomeiPad", Application.loadedLevelName);
 		Assert.Equal(new[] { server.players["mario"].id.ToString(), "mario", "password1" }, new[] { "uid", "username", "password" }.Select(k => PlayerPrefs.GetString(k)));
 
+		// automatic login, in a scene without the message manager
+		UnityEngine.Object.Destroy(MessageManager.Instance.gameObject);
+		Driver.Frame();
 		Driver.Scene("MenuFirstScreenSceneiPad", () => Add<GotoSectionButton>("LOGIN", b => { b.position = At; b.autoLogin = true; }));
 		Driver.Load("MenuFirstScreenSceneiPad");
 		Driver.Frame();
 		Assert.Equal("MenuHomeiPad", Application.loadedLevelName);
-		Assert.Equal(2, server.requests.Count(r => r.Contains("o=login&u=mario&p=password1")));
+		Assert.Equal(3, server.requests.Count(r => r.Contains("o=login&u=mario")));	// wrong password, right one, automatic
 		Screen.width = 800;
 		Screen.height = 480;
 		Driver.Load("MenuFirstScreenSceneiPad");
@@ -261,7 +264,7 @@ public class AccountTests : GameTest
 		Social();
 		FacebookAndroid.accountId = "100001";
 		TwitterAndroid.accountId = "200002";
-		TwitterAndroid.imageUrl = "http://pbs.twimg.example/200002.png";
+		TwitterAndroid.imageUrl = "http://pbs.twimg.example/200002.png?size=normal&v=2";
 		Add<NotificheToggle>("FACEBOOK", t => { t.keyName = "FB"; t.isFacebook = true; t.statusPosition = new Rect(20, 500, 40, 40); });
 		Add<NotificheToggle>("TWITTER", t => { t.keyName = "TW"; t.statusPosition = new Rect(20, 600, 40, 40); });
 		Driver.Frame();
@@ -280,7 +283,7 @@ public class AccountTests : GameTest
 		Driver.Click(30, 610);
 		Driver.Frame();
 		Assert.Equal(1, PlayerPrefs.GetInt("TW"));
-		Assert.Equal(("100001", "200002", "http://pbs.twimg.example/200002.png"), (mario.fbid, mario.twid, mario.twimg));
+		Assert.Equal(("100001", "200002", "http://pbs.twimg.example/200002.png?size=normal&v=2"), (mario.fbid, mario.twid, mario.twimg));
 
 		Driver.Click(30, 510);
 		Driver.Click(30, 610);

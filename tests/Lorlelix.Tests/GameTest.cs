@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -6,7 +7,8 @@ using Xunit;
 // the engine's world is static: tests run one at a time
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// each test: a new start of the game on the stand-in engine, with its own game-server stand-in reached through WWW_REDIRECT
+// each test: a new start of the game on the stand-in engine, on an Italian device, with its own game-server stand-in
+// reached through WWW_REDIRECT; no request may carry the password in its address
 public abstract class GameTest : IDisposable
 {
 	protected readonly GameServer server = new GameServer(0);
@@ -17,12 +19,14 @@ public abstract class GameTest : IDisposable
 		server.Start();
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", "http://127.0.0.1:" + server.Port);
 		Driver.Reset(data);
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("it-IT");
 	}
 
 	public void Dispose()
 	{
 		server.Stop();
 		Directory.Delete(data, true);
+		Assert.DoesNotContain(server.requests, r => r.Contains("&p="));
 	}
 
 	// an object as a scene holds it: the fields set before it wakes
@@ -51,10 +55,18 @@ public abstract class GameTest : IDisposable
 		return m != null && !string.IsNullOrEmpty(m.message) && Driver.Shows(m.message) ? m.message : null;
 	}
 
+	// a request of the game with the password in its form
+	protected static string Send(string query, string password = "password1")
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("p", password);
+		return new WWW("localhost:8888/lorlelix.php?o=" + query, form).text;
+	}
+
 	// a player made on the server as the game makes one (op register)
 	protected static string Register(string username, string password = "password1")
 	{
-		return new WWW("localhost:8888/lorlelix.php?o=register&u=" + username + "&p=" + password + "&nome=Nome&cognome=Cognome&email=" + username + "%40mail.example").text;
+		return Send("register&u=" + username + "&nome=Nome&cognome=Cognome&email=" + username + "%40mail.example", password);
 	}
 
 	protected static void LogIn(string username, string password = "password1")

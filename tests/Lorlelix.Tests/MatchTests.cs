@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -66,7 +67,7 @@ public class MatchTests : MatchGame
 		Laps("mario", Challenge("mario", "peach"), 40);
 		string s = Challenge("toad", "mario");
 		Laps("toad", s, 50, 50);
-		Laps("mario", s, 40, 40);
+		Laps("mario", s, 40.5f, 40.5f);
 		s = Challenge("wario", "mario");
 		Laps("wario", s, 30, 30);
 		Laps("mario", s, 40, 40);
@@ -164,12 +165,16 @@ public class MatchTests : MatchGame
 		LogIn("mario");
 		Messages();
 		PlayNewChallengeChooserButton[] b = Friends();
+		AudioSource click = b[1].gameObject.AddComponent<AudioSource>();
 		string[][] listed = { new[] { "luigi", "mario", "peach", "toad" }, new[] { "luigi" }, new[] { "peach" } };
 		foreach (int i in new[] { 1, 2, 0 })
 		{
 			Driver.Click(b[i].position);
 			Driver.Frame();
 			Assert.Equal(listed[i], Texts(0));
+			click.Stop();	// the sound of a click plays once
+			Driver.Frame();
+			Assert.False(click.isPlaying);
 		}
 		Pick("luigi");
 		Assert.Equal("Hai sfidato:luigi.", Message());
@@ -265,7 +270,7 @@ public class MatchTests : MatchGame
 	// the row chosen in the list of challenges, saved as ElencoSfide saves it
 	static void Choose(string session)
 	{
-		PlayerPrefs.SetString("challenge", new WWW("localhost:8888/lorlelix.php?o=challengelist&u=" + PlayerPrefs.GetString("username") + "&p=password1&s=" + session).text);
+		PlayerPrefs.SetString("challenge", Send("challengelist&u=" + PlayerPrefs.GetString("username") + "&s=" + session));
 		PlayerPrefs.SetString("session", session);
 		PlayerPrefs.SetString("showchallenge", "1");
 	}
@@ -323,8 +328,8 @@ public class MatchTests : MatchGame
 	{
 		Players(u1, u2);
 		string s = Challenge(u1, u2);
-		Laps(u1, s, laps1.Split(' ').Select(float.Parse).ToArray());
-		Laps(u2, s, laps2.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray());
+		Laps(u1, s, laps1.Split(' ').Select(t => float.Parse(t, CultureInfo.InvariantCulture)).ToArray());
+		Laps(u2, s, laps2.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Select(t => float.Parse(t, CultureInfo.InvariantCulture)).ToArray());
 		LogIn("mario");
 		Choose(s);
 		string friend = u1 == "mario" ? u2 : u1;
@@ -424,7 +429,7 @@ public class MatchTests : MatchGame
 			Assert.True(PlayerPrefs.HasKey("challenge"));
 			Driver.Click(popup.boxRect.x + x, popup.boxRect.y + 25);
 			Assert.False(Driver.Shows(question));
-			Assert.Equal(x == 25, server.requests.Contains("/lorlelix.php?o=forfeit&u=mario&p=password1&s=" + s));
+			Assert.Equal(x == 25, server.requests.Contains("/lorlelix.php?o=forfeit&u=mario&s=" + s));
 		}
 		Driver.Frame();
 		Assert.Equal("luigi", server.matches[0].winner);

@@ -38,8 +38,9 @@ public class NavigationTests : GameTest
 	[Fact]
 	public void J01_ServerSettingAndAdReport()
 	{
+		Application.platform = RuntimePlatform.Android;
 		Add<ServerInitializations>("SERVER_INIT");
-		Assert.Equal("http://www.gameserver.example", PlayerPrefs.GetString("server"));
+		Assert.Equal("https://www.gameserver.example", PlayerPrefs.GetString("server"));
 		Assert.EndsWith("reportAppDownloadGoal", Driver.androidCalls.Last());
 	}
 
@@ -50,7 +51,7 @@ public class NavigationTests : GameTest
 		PlayerPrefs.SetInt("avatar", 3);
 		Add<ResetAllUserInformations>("RESET");
 		Assert.False(PlayerPrefs.HasKey("username") || PlayerPrefs.HasKey("password") || PlayerPrefs.HasKey("avatar"));
-		Assert.Equal("http://www.gameserver.example", PlayerPrefs.GetString("server"));
+		Assert.Equal("https://www.gameserver.example", PlayerPrefs.GetString("server"));
 	}
 
 	[Fact]

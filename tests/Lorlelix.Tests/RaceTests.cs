@@ -34,9 +34,9 @@ public class RaceTests : GameTest
 			Register("pilot");
 			Register("rival");
 			LogIn("pilot");
-			new WWW("localhost/lorlelix.php?o=challenge&u=pilot&p=password1&r=0&f=rival");
+			Send("challenge&u=pilot&r=0&f=rival");
 			PlayerPrefs.SetString("session", server.matches[0].session);
-			PlayerPrefs.SetString("challenge", new WWW("localhost/lorlelix.php?o=challengelist&u=pilot&p=password1").text);
+			PlayerPrefs.SetString("challenge", Send("challengelist&u=pilot"));
 			foreach (string name in new[] { "track1", "track2", "track3" }) Driver.Scene(name, Build);
 		}
 		PlayerPrefs.SetInt("lastTrack", track);
@@ -322,6 +322,7 @@ public class RaceTests : GameTest
 		Answer(false);
 		Assert.True(pause.activeSelf);
 		Assert.DoesNotContain(server.requests, r => r.Contains("o=forfeit"));
+		PlayerPrefs.DeleteKey("challenge");	// the session alone
 		Exit();
 		Answer(true);
 		Driver.Frame();
@@ -360,7 +361,9 @@ public class RaceTests : GameTest
 		Button<ChangeCamera>(0).gameObject.SetActive(true);
 		Driver.Touch(new Vector2(50, 650), TouchPhase.Ended, Vector2.zero);
 		Assert.Equal(2, cameras.currentCamera);
-		Driver.Click(512, 700);
+		Driver.Click(512, 700);	// away from the button
+		Assert.Equal(2, cameras.currentCamera);
+		Driver.Click(50, 118);
 		Assert.Equal(0, cameras.currentCamera);
 	}
 

@@ -155,8 +155,8 @@ public class StatisticsTests : MatchGame
 		PlayerPrefs.DeleteAll();
 		Driver.Load("MenuTrophyRoomSceneiPad");
 		Driver.Frame();
-		Assert.Equal(new[] { "Condiviso 0 volte" }, Texts(400));
-		Assert.DoesNotContain(Driver.drawn, d => d.texture == cup && d.rect.y > 10);
+		Assert.Empty(Texts(400));
+		Assert.DoesNotContain(Driver.drawn, d => d.texture == cup);
 		Assert.Empty(Driver.errors);
 	}
 

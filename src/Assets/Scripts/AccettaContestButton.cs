@@ -24,7 +24,7 @@ public class AccettaContestButton : MonoBehaviour
 	public string gotoSection = string.Empty;
 	public string errorCellulare = "Il campo cellulare è obbligatorio";
 	public string errocCheckField = "E' necessario accettare l'Informativa Privacy e il Regolamento.";
-	string server = "http://www.racingcontest.example";
+	string server = "https://www.racingcontest.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/contest.php?o=";
 	public readonly string method = "profile&u=";
@@ -109,15 +109,16 @@ public class AccettaContestButton : MonoBehaviour
 			server = PlayerPrefs.GetString ("server", debugserver);
 		}
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user");
-		url += "&p=" + PlayerPrefs.GetString("password", "nopass");
-		url += "&tel=" + cellulareField.inputText;
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
+		url += "&tel=" + WWW.EscapeURL(cellulareField.inputText);
 
 		if(url == null || url.Length == 0)
 			yield break;
 		
 		Debug.Log("Updating user profile from " + (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user"));
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www;
 				
 		if (www.error != null) {

@@ -109,6 +109,7 @@ public class ChartFriendsList : MonoBehaviour {
 			return(_text2D);
 		}else
 		{
+			_file.Close();
 			return null;
 		}
 	}catch (Exception e)
@@ -180,7 +181,7 @@ IEnumerator GetAvatar(string username, int position)
 			{
 				for(int y=0;y<avatarSize;y++)
 				{	
-					Color c= mask[pixelIndex];
+					Color c= mask[y*avatarSize+x];
 					if(c.a<1)
 					text2DMasked.SetPixel(x,y,c);
 					else
@@ -215,22 +216,23 @@ IEnumerator GetAvatar(string username, int position)
 			server=PlayerPrefs.GetString("server",debugserver);
 		}
 		
-		url=((debug==true)? debugserver : server)+path+method+PlayerPrefs.GetString("username","no_user");
+		url=((debug==true)? debugserver : server)+path+method+WWW.EscapeURL(PlayerPrefs.GetString("username","no_user"));
 
-		url+= "&p="+PlayerPrefs.GetString("password","nopass");
+		WWWForm form=new WWWForm();
+		form.AddField("p",PlayerPrefs.GetString("password","nopass"));
 		
 		
 		if(url==null || url.Length==0)
 			yield break;
 		
-		Debug.Log("Getting chart from "+url.Replace("&p="+PlayerPrefs.GetString("password","nopass"), "&p=***"));
+		Debug.Log("Getting chart from "+url);
 		records.RemoveRange(0,records.Count);
 		userIDs.RemoveRange(0,userIDs.Count);
 		userImages.RemoveRange(0,userImages.Count);
 		positions.RemoveRange(0,positions.Count);
 		userAvatars.RemoveRange(0,userAvatars.Count);
 		
-		WWW www= new WWW(url);
+		WWW www= new WWW(url,form);
 		yield return www;
 		
 		if(www.error!=null || string.IsNullOrEmpty(www.text))

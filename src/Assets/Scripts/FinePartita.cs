@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -151,7 +152,7 @@ public class FinePartita : MonoBehaviour
             {
                 this.avatarP1.texture = (Texture2D)Resources.Load("a" + dictionary[ElencoSfide.FIELD_ICON]);
             }
-            Texture2D downloadedTexture2 = avatarManager.LoadTexturefromFile("avatar_" + PlayerPrefs.GetString("username") + ".png", this.avatarP1.texture.width);
+            Texture2D downloadedTexture2 = avatarManager.LoadTexturefromFile("avatar_" + PlayerPrefs.GetString("username") + ".png", this.avatarP2.texture.width);
             if (downloadedTexture2 != null)
             {
                 this.avatarP2.texture = downloadedTexture2;
@@ -169,13 +170,13 @@ public class FinePartita : MonoBehaviour
 
         
         //SETTING RECORDS
-        recordsP1[0].text = float.Parse(dictionary[ElencoSfide.FIELD_U1_T0]) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U1_T0])) : "TIMEOUT";
-        recordsP1[1].text = float.Parse(dictionary[ElencoSfide.FIELD_U1_T1]) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U1_T1])) : "TIMEOUT";
-        recordsP1[2].text = float.Parse(dictionary[ElencoSfide.FIELD_U1_T2]) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U1_T2])) : "TIMEOUT";
+        recordsP1[0].text = float.Parse(dictionary[ElencoSfide.FIELD_U1_T0], CultureInfo.InvariantCulture) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U1_T0], CultureInfo.InvariantCulture)) : "TIMEOUT";
+        recordsP1[1].text = float.Parse(dictionary[ElencoSfide.FIELD_U1_T1], CultureInfo.InvariantCulture) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U1_T1], CultureInfo.InvariantCulture)) : "TIMEOUT";
+        recordsP1[2].text = float.Parse(dictionary[ElencoSfide.FIELD_U1_T2], CultureInfo.InvariantCulture) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U1_T2], CultureInfo.InvariantCulture)) : "TIMEOUT";
 
-        recordsP2[0].text = float.Parse(dictionary[ElencoSfide.FIELD_U2_T0]) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U2_T0])) : "TIMEOUT";
-        recordsP2[1].text = float.Parse(dictionary[ElencoSfide.FIELD_U2_T1]) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U2_T1])) : "TIMEOUT";
-        recordsP2[2].text = float.Parse(dictionary[ElencoSfide.FIELD_U2_T2]) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U2_T2])) : "TIMEOUT";
+        recordsP2[0].text = float.Parse(dictionary[ElencoSfide.FIELD_U2_T0], CultureInfo.InvariantCulture) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U2_T0], CultureInfo.InvariantCulture)) : "TIMEOUT";
+        recordsP2[1].text = float.Parse(dictionary[ElencoSfide.FIELD_U2_T1], CultureInfo.InvariantCulture) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U2_T1], CultureInfo.InvariantCulture)) : "TIMEOUT";
+        recordsP2[2].text = float.Parse(dictionary[ElencoSfide.FIELD_U2_T2], CultureInfo.InvariantCulture) < 120 ? FormatTime(float.Parse(dictionary[ElencoSfide.FIELD_U2_T2], CultureInfo.InvariantCulture)) : "TIMEOUT";
 
         bool playable1, playable2, playable3;
         playable1 = playable2 = playable3 = false;
@@ -190,8 +191,8 @@ public class FinePartita : MonoBehaviour
         float User1Time;
         float User2Time;
 
-        User1Time = float.Parse(dictionary[ElencoSfide.FIELD_U1_T0]);
-        User2Time = float.Parse(dictionary[ElencoSfide.FIELD_U2_T0]);
+        User1Time = float.Parse(dictionary[ElencoSfide.FIELD_U1_T0], CultureInfo.InvariantCulture);
+        User2Time = float.Parse(dictionary[ElencoSfide.FIELD_U2_T0], CultureInfo.InvariantCulture);
 
         if ((User1Time != 0 && User2Time == 0) || (User1Time == 0 && User2Time != 0))
         {
@@ -241,8 +242,8 @@ public class FinePartita : MonoBehaviour
         }
 
 
-        User1Time = float.Parse(dictionary[ElencoSfide.FIELD_U1_T1]);
-        User2Time = float.Parse(dictionary[ElencoSfide.FIELD_U2_T1]);
+        User1Time = float.Parse(dictionary[ElencoSfide.FIELD_U1_T1], CultureInfo.InvariantCulture);
+        User2Time = float.Parse(dictionary[ElencoSfide.FIELD_U2_T1], CultureInfo.InvariantCulture);
         Debug.Log("ROUND 2: " + User1Time + " VS "+User2Time);
         if ((User1Time != 0 && User2Time == 0) || (User1Time == 0 && User2Time != 0))
         {
@@ -304,8 +305,8 @@ public class FinePartita : MonoBehaviour
 
             FinishedSets++;
         }
-        User1Time = float.Parse(dictionary[ElencoSfide.FIELD_U1_T2]);
-        User2Time = float.Parse(dictionary[ElencoSfide.FIELD_U2_T2]);
+        User1Time = float.Parse(dictionary[ElencoSfide.FIELD_U1_T2], CultureInfo.InvariantCulture);
+        User2Time = float.Parse(dictionary[ElencoSfide.FIELD_U2_T2], CultureInfo.InvariantCulture);
         if ((User1Time != 0 && User2Time == 0) || (User1Time == 0 && User2Time != 0))
         {
             this.palliniP1[2].texture = pallinoTextureYellow;
@@ -550,9 +551,9 @@ public class FinePartita : MonoBehaviour
         }
     }
 
-    void OnApplicationFocus(bool paused)
+    void OnApplicationFocus(bool focused)
     {
-        if (!paused)
+        if (focused)
         {
             if (GameObject.Find("MESSAGE_MANAGER") != null
                     && GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>() != null)
@@ -576,19 +577,20 @@ public class FinePartita : MonoBehaviour
         {
             server = PlayerPrefs.GetString("server", debugserver);
         }
-        url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "1");
-        url = url + "&p=" + PlayerPrefs.GetString("password", "nopass");
+        url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "1"));
+        WWWForm form = new WWWForm();
+        form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
         if (!String.IsNullOrEmpty(PlayerPrefs.GetString("session", String.Empty)))
         {
-            url = url + "&s=" + PlayerPrefs.GetString("session", String.Empty);
+            url = url + "&s=" + WWW.EscapeURL(PlayerPrefs.GetString("session", String.Empty));
         }
 
         if (String.IsNullOrEmpty(url))
         {
             yield break;
         }
-        Debug.Log("Getting UPDATED Challenge from " + url.Substring(0, url.IndexOf("&p=")));
-        WWW www = new WWW(url);
+        Debug.Log("Getting UPDATED Challenge from " + url);
+        WWW www = new WWW(url, form);
         yield return www;
         if (!String.IsNullOrEmpty(www.error) || String.IsNullOrEmpty(www.text))
         {
@@ -652,6 +654,7 @@ public class FinePartita : MonoBehaviour
                         PlayerPrefs.SetString("session", d[ElencoSfide.FIELD_SESSION]);
                         PlayerPrefs.Save();
                         dictionary = d;
+                        matchSession = d[ElencoSfide.FIELD_SESSION];
                         Debug.Log("Challenge analyzing: " + challenge);
                         break;
                     }
@@ -671,7 +674,7 @@ public class FinePartita : MonoBehaviour
             }
         }
 
-        StartCoroutine(CalculateStatusFromMenu());
+        if (dictionary != null) StartCoroutine(CalculateStatusFromMenu());
     }
 
     [SerializeField]
@@ -681,7 +684,7 @@ public class FinePartita : MonoBehaviour
     public readonly string path = "/lorlelix.php?o=";
     public readonly string method = "challengelist&u=";
 
-    private string server = "http://www.race-server.example";
+    private string server = "https://www.race-server.example";
     private string url = string.Empty;
     private ArrayList challenges = new ArrayList();
 

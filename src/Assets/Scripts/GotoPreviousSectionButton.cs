@@ -21,7 +21,7 @@ public class GotoPreviousSectionButton : MonoBehaviour {
 		GUI.BeginGroup((Screen.width == 1280 && Screen.height == 800  && StatusBarShift ) ? new Rect(0, (ShiftToTop ? 12 : 24),Screen.width, Screen.height) : new Rect(0,0,Screen.width, Screen.height) );
 		
 		if( GUI.Button( position, string.Empty, skin ) ){
-			Application.LoadLevel(PlayerPrefs.GetString("from","MenuHome"+device));
+			Application.LoadLevel(PlayerPrefs.GetString("from","MenuHome"+PlayerPrefs.GetString("device",device)));
 		}
 		GUI.EndGroup();
 	}

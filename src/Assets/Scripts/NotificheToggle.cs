@@ -57,6 +57,7 @@ public class NotificheToggle : MonoBehaviour
 			{
 				PlayerPrefs.SetInt(keyName, 1);
 				
+				if(GameObject.Find("SOCIAL_MANAGER")!=null && GameObject.Find("SOCIAL_MANAGER").GetComponent<SocialManager>()!=null)
 				if(isFacebook)
 				{
 					GameObject.Find("SOCIAL_MANAGER").GetComponent<SocialManager>().loginFacebook();

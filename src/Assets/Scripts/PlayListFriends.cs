@@ -40,7 +40,7 @@ public class PlayListFriends : MonoBehaviour {
 	public bool ShiftToTop = false;
 	public bool debug = false;
 	private string prevSearch;
-	private string server = "http://www.challenge-server.example";
+	private string server = "https://www.challenge-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "friends&u=";	
@@ -91,8 +91,9 @@ public class PlayListFriends : MonoBehaviour {
 		if(server == string.Empty){
 			server = PlayerPrefs.GetString("server", debugserver);
 		}
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "demo_user");
-		url += "&p=" + PlayerPrefs.GetString("password", "nopass");
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "demo_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
 		
 		
 		if (string.IsNullOrEmpty(url)) 
@@ -100,7 +101,7 @@ public class PlayListFriends : MonoBehaviour {
 		
 		
 		Debug.Log("Getting Friends list");
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www; 
 		
 		
@@ -125,7 +126,7 @@ public class PlayListFriends : MonoBehaviour {
 			}
 		}
 		
-		scrollRect.height = (rowHeight * usersListText.Length) + 1;
+		scrollRect.height = (rowHeight * usersList.Count) + 1;
 		
 		if(GameObject.Find("MESSAGE_MANAGER") != null && GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>() != null){
 			GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>().Hide();

@@ -36,7 +36,8 @@ public class PlayNewChallengeChooserButton : MonoBehaviour {
 		device = PlayerPrefs.GetString("device", "iPad");
 		GUI.depth = depth;
 		GUI.BeginGroup(new Rect(0 , Screen.width == 1280 && Screen.height == 800  && StatusBarShift ? (ShiftToTop ? 12 : 24) : 0 , Screen.width, Screen.height));
-		if((toggle = GUI.Toggle(position, toggle, string.Empty, style)))
+		bool wasOn = toggle;
+		if((toggle = GUI.Toggle(position, toggle, string.Empty, style)) && !wasOn)
 		{
 			if(sceneToLoad != null && progress == 0f)
 			{

@@ -72,7 +72,7 @@ public class PlayRandomUserFind : MonoBehaviour {
 			server = PlayerPrefs.GetString("server", debugserver);
 		}
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user");
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"));
 		
 		if (url == null || url.Length == 0) 
 			yield break;

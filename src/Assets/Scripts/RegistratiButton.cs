@@ -23,7 +23,7 @@ public class RegistratiButton : MonoBehaviour {
   public string privacyError = "E' richiesto accettare l'informativa della privacy";
   public string gotoSection = string.Empty;
   public bool debug;
-	private string server = "http://www.gameserver.example";
+	private string server = "https://www.gameserver.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "register&u=";
@@ -94,7 +94,7 @@ public class RegistratiButton : MonoBehaviour {
 					}
 				} 
 				
-				StartCoroutine(Register());
+				if(errortText.Length == 0) StartCoroutine(Register());
 			}
     }
     GUI.EndGroup();
@@ -119,11 +119,12 @@ public class RegistratiButton : MonoBehaviour {
 				server = PlayerPrefs.GetString("server", debugserver);
 			}
 	
-			url = (debug ? debugserver : server) + path + method + username;
-			url += "&p=" + password;
-			url += "&nome=" + nome;
-			url += "&cognome=" + cognome;
-			url += "&email=" + email.ToLower().Trim().Replace("@","%40");
+			url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(username);
+			WWWForm form = new WWWForm();
+			form.AddField("p", password);
+			url += "&nome=" + WWW.EscapeURL(nome);
+			url += "&cognome=" + WWW.EscapeURL(cognome);
+			url += "&email=" + WWW.EscapeURL(email.ToLower().Trim());
 			
 			if(commercial)
 			{
@@ -141,7 +142,7 @@ public class RegistratiButton : MonoBehaviour {
 				Debug.Log("Sending Registration from " + (debug ? debugserver : server) + path + method + username);
 		
 			  
-				WWW www = new WWW(url);
+				WWW www = new WWW(url, form);
 				
 				yield return www;
 				

@@ -14,7 +14,7 @@ public class ResetAllUserInformations : MonoBehaviour {
 		androidtablet
 	}
 	
-	private string remoteServer = "http://www.gameserver.example";
+	private string remoteServer = "https://www.gameserver.example";
 		
 	void Awake ()  {
 		

@@ -14,13 +14,14 @@ public class ServerInitializations : MonoBehaviour {
 		androidtablet
 	}
 	
-	private string remoteServer = "http://www.gameserver.example";
+	private string remoteServer = "https://www.gameserver.example";
 		
 	void Awake ()  {
 	
 		PlayerPrefs.SetString("server", remoteServer);
 		PlayerPrefs.Save();
 	
+		if (Application.platform != RuntimePlatform.Android) return;
 		AndroidJavaObject playerActivityContext;
 		using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{

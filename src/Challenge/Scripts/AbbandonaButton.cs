@@ -16,7 +16,7 @@ public class AbbandonaButton : MonoBehaviour
 
 	public bool isSendForfeitButton = false;
 	
-	string server = "http://www.game-server.example";
+	string server = "https://www.game-server.example";
 	public readonly string debugserver = "localhost:8888";	
 	public readonly string path = "/lorlelix.php?o=";	
 	public readonly string method = "forfeit&u=";
@@ -85,9 +85,10 @@ public class AbbandonaButton : MonoBehaviour
 			server = PlayerPrefs.GetString("server",debugserver);
 		}
 		
-        url = (((debug)?debugserver:server) + path + method + PlayerPrefs.GetString("username", "no_user"));
-        url += "&p=" + PlayerPrefs.GetString("password", "nopass");
-		url += "&s=" + matchSession;
+        url = (((debug)?debugserver:server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user")));
+        WWWForm form = new WWWForm();
+        form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
+		url += "&s=" + WWW.EscapeURL(matchSession);
 		
 		if (string.IsNullOrEmpty(url))
 		{
@@ -101,7 +102,7 @@ public class AbbandonaButton : MonoBehaviour
         PlayerPrefs.Save();
 		
 		print("SENDING FORFEIT RECEIVED "+ matchSession);
-        WWW www = new WWW(url);
+        WWW www = new WWW(url, form);
         yield return www;
         if (www.error != null || ( String.IsNullOrEmpty(www.text) ))
         {

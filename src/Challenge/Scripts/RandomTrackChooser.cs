@@ -165,8 +165,8 @@ public class RandomTrackChooser : MonoBehaviour
 			Debug.LogWarning("Missing car for RANDOMTRACKCHOOSER script! Is NEEDED TO STOP THE CAR");
 		}
 		// Place the car at correct traking starting position 
-		carObject.transform.position = (verse==0) ? startingPositionsNormal[selectedTrack].transform.position : startingPositionsReversed[selectedTrack].transform.position; 
-		carObject.transform.rotation = (verse==0) ? startingPositionsNormal[selectedTrack].transform.rotation : startingPositionsReversed[selectedTrack].transform.rotation; 
+		if (carObject) carObject.transform.position = (verse==0) ? startingPositionsNormal[selectedTrack].transform.position : startingPositionsReversed[selectedTrack].transform.position; 
+		if (carObject) carObject.transform.rotation = (verse==0) ? startingPositionsNormal[selectedTrack].transform.rotation : startingPositionsReversed[selectedTrack].transform.rotation; 
 		
 		int a2=0;
 		foreach (GameObject t in trackVariants)

@@ -53,9 +53,11 @@ public class AvatarsManager : MonoBehaviour {
 				}
 			}catch(Exception e){
 					Debug.LogWarning(e);
+			_file.Close();
 			return null;
 			}
 		}
+		_file.Close();
 		return null;
 	}
 }

@@ -13,7 +13,7 @@ public class ChallengeManager : MonoBehaviour {
 	public string ERROR_TOO_FAST_RECHALLENGE="Non è possibile sfidare nuovamente il giocatore, attendere alcuni minuti.";
 	
 	
-	private string server= "http://www.carsfida.example";
+	private string server= "https://www.carsfida.example";
 	public readonly string debugserver= "localhost:8888";
 	
 	public readonly string path="/lorlelix.php?o=";
@@ -62,19 +62,20 @@ public class ChallengeManager : MonoBehaviour {
 		
 		url=((debug==true)? debugserver : server)+path+method;
 
-		url+=PlayerPrefs.GetString("username","no_user");
-		url+= "&p="+PlayerPrefs.GetString("password","nopass");
+		url+=WWW.EscapeURL(PlayerPrefs.GetString("username","no_user"));
+		WWWForm form=new WWWForm();
+		form.AddField("p",PlayerPrefs.GetString("password","nopass"));
 			
-		url+= "&f="+friendName;
+		url+= "&f="+WWW.EscapeURL(friendName);
 		url+= "&r="+((random==true)? "1" : "0");
 		
 		if(url==string.Empty)
 			yield break;
 		
-		Debug.Log("Sending Challenge: "+url.Replace("&p="+PlayerPrefs.GetString("password","nopass"), "&p=***"));
+		Debug.Log("Sending Challenge: "+url);
 		
 		
-		WWW www= new WWW(url);
+		WWW www= new WWW(url,form);
 		yield return www;
 		
 		if(www.error!=null || string.IsNullOrEmpty(www.text))

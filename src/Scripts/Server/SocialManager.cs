@@ -28,7 +28,7 @@ public class SocialManager : MonoBehaviour
 	public bool debug = false;
 	public string friendID = string.Empty;
 	
-	private string server = "http://www.racechallenge.example";
+	private string server = "https://www.racechallenge.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "userInfoSave&u=";
@@ -324,16 +324,17 @@ public class SocialManager : MonoBehaviour
 		if (server == string.Empty)
 			server = PlayerPrefs.GetString ("server", debugserver);
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString ("username", "no_user");
-		url += "&p=" + PlayerPrefs.GetString ("password", "no_pass");
-		url += "&fbid=" + fbid;
-		url += "&twid=" + twid;
-		url += "&twimg=" + twimg;
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL (PlayerPrefs.GetString ("username", "no_user"));
+		WWWForm form = new WWWForm ();
+		form.AddField ("p", PlayerPrefs.GetString ("password", "no_pass"));
+		url += "&fbid=" + WWW.EscapeURL (fbid);
+		url += "&twid=" + WWW.EscapeURL (twid);
+		url += "&twimg=" + WWW.EscapeURL (twimg);
 		
 		if (string.IsNullOrEmpty (url))
 			yield break;
 		
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www;
 		
 		if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(www.text)) 

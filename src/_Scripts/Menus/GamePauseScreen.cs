@@ -25,7 +25,7 @@ public class GamePauseScreen : MonoBehaviour {
 	public string levelToLoad;
 	public string levelToLoadOnForfeit;
 	
-	string server = "http://www.game-server.example";
+	string server = "https://www.game-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";			//PATH OF THE LAST VERSION OF THE CGI
 	public readonly string method = "forfeit&u=";					//CURRENT OPERATION CALLED BY THE GAME
@@ -136,7 +136,7 @@ public class GamePauseScreen : MonoBehaviour {
 		
 		Dictionary<string, string> data = new Dictionary<string, string>();
 		
-		if(challenge.Length > 0){
+		if(challenge.Length > 22){
 			Debug.Log("CHALLENGE DETAILS: " + PlayerPrefs.GetString("challenge", string.Empty));
 			data.Add("u1", challenge[currentItem++]);
 			data.Add("username", challenge[currentItem++]);
@@ -172,16 +172,17 @@ public class GamePauseScreen : MonoBehaviour {
 		if(server == string.Empty)
 			server = PlayerPrefs.GetString("server", debugserver);
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user");
-		url += "&p=" + PlayerPrefs.GetString("password", "nopass");
-		url += "&s=" + data[ElencoSfide.FIELD_SESSION];
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
+		url += "&s=" + WWW.EscapeURL(data.ContainsKey(ElencoSfide.FIELD_SESSION) ? data[ElencoSfide.FIELD_SESSION] : PlayerPrefs.GetString("session", string.Empty));
 		
 		if(string.IsNullOrEmpty(url)) yield break;
 		
-		Debug.Log("SENDING FORFEIT RECEIVED " + url.Replace("&p=" + PlayerPrefs.GetString("password", "nopass"), "&p=***"));
+		Debug.Log("SENDING FORFEIT RECEIVED " + url);
 	
 		// Start the download
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		
 		// wait until the download is done
 		yield return www;

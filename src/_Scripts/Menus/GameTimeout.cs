@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -19,7 +20,7 @@ public class GameTimeout : MonoBehaviour {
 	
 	public string levelToLoad = string.Empty;
 	
-	string server = "http://www.game-server.example";
+	string server = "https://www.game-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";			//PATH OF THE LAST VERSION OF THE CGI
 	public readonly string method = "tracktime&u=";					//CURRENT OPERATION CALLED BY THE GAME
@@ -55,17 +56,18 @@ public class GameTimeout : MonoBehaviour {
 		float matchTime = PlayerPrefs.GetFloat("lastTrackTimer", -1);
 		string matchSession = PlayerPrefs.GetString("session", string.Empty);
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user");
-		url += "&p=" + PlayerPrefs.GetString("password", "nopass");
-		url += "&s=" + matchSession;
-		url += "&t=" + matchTime;
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
+		url += "&s=" + WWW.EscapeURL(matchSession);
+		url += "&t=" + matchTime.ToString(CultureInfo.InvariantCulture);
 		
 		if(string.IsNullOrEmpty(url)) yield break;
 		
-		Debug.Log("SENDING TRACK TIME -TIMEOT-: " + url.Replace("&p=" + PlayerPrefs.GetString("password", "nopass"), "&p=***"));
+		Debug.Log("SENDING TRACK TIME -TIMEOT-: " + url);
 	
 		// Start the download
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		
 		// wait until the download is done
 		yield return www;

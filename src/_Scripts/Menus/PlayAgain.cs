@@ -31,7 +31,7 @@ public class PlayAgain : MonoBehaviour {
 		
 		for (int i=0; i<Input.touchCount; i++) {
 			Touch touch = Input.GetTouch(i);
-			if (touch.phase != TouchPhase.Canceled && trackButton.texture != null && trackButton.HitTest(touch.position)) {
+			if (touch.phase == TouchPhase.Began && trackButton.texture != null && trackButton.HitTest(touch.position)) {
 				
 				if(replayController)
 					replayController.GetComponent("ReplayManager").SendMessage("stopRec");

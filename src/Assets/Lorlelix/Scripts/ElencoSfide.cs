@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 [ExecuteInEditMode]
 public class ElencoSfide : MonoBehaviour
@@ -32,7 +33,7 @@ public class ElencoSfide : MonoBehaviour
 	public static string FIELD_MATCH_POINTS = "match_points"; 
 	public static string FIELD_MATCH_WINNER = "match_winner"; 
 
-	private string server = "http://www.challenge-server.example";
+	private string server = "https://www.challenge-server.example";
 	public  readonly    string debugserver = "localhost:8888"; 
     public readonly string path = "/lorlelix.php?o=";
     public readonly string method = "challengelist&u=";
@@ -103,13 +104,15 @@ public class ElencoSfide : MonoBehaviour
 		downloadListAvatars.RemoveRange(0,downloadListAvatars.Count);
         if (server == string.Empty)
             server = PlayerPrefs.GetString("server", debugserver);
-		url = (debug?debugserver:server) + path + method + PlayerPrefs.GetString("username", "1") + "&p=" + PlayerPrefs.GetString("password", "glande");
+		url = (debug?debugserver:server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "1"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
 		if (string.IsNullOrEmpty(url))
 		{
 			yield break;
 		}
-		Debug.Log("Getting Challenges from " + url.Split(new string[] { "&p=" }, System.StringSplitOptions.None)[0]);
-		WWW www = new WWW(url);
+		Debug.Log("Getting Challenges from " + url);
+		WWW www = new WWW(url, form);
 		yield return www;
 		
 		// fail
@@ -168,6 +171,7 @@ public class ElencoSfide : MonoBehaviour
                 challenges.Add(challengeDictionary);
                 userIDs.Add(challengeDictionary[FIELD_USERNAME]);
                 userImages.Add(null);
+                challengesArray[position] = challenge;
                 position++;
 			}
 		}
@@ -208,7 +212,7 @@ public class ElencoSfide : MonoBehaviour
         {
             var dic = (Dictionary<string, string>)d;
             bool imU1 = (int.Parse(dic[ElencoSfide.FIELD_FRIEND_IS_U1]) == 0);
-            if (imU1 && dic[ElencoSfide.FIELD_RANDOMUSER] == "1" && float.Parse(dic[ElencoSfide.FIELD_U2_T0]) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T1]) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T2]) <= 0f) count++;
+            if (imU1 && dic[ElencoSfide.FIELD_RANDOMUSER] == "1" && float.Parse(dic[ElencoSfide.FIELD_U2_T0], CultureInfo.InvariantCulture) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T1], CultureInfo.InvariantCulture) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T2], CultureInfo.InvariantCulture) <= 0f) count++;
         }
         if (numberInvitiRandom != null) numberInvitiRandom.counter = count;
         count = 0;
@@ -216,7 +220,7 @@ public class ElencoSfide : MonoBehaviour
         {
             var dic = (Dictionary<string, string>)d;
             bool imU1 = (int.Parse(dic[ElencoSfide.FIELD_FRIEND_IS_U1]) == 0);
-            if (imU1 && dic[ElencoSfide.FIELD_RANDOMUSER] == "0" && float.Parse(dic[ElencoSfide.FIELD_U2_T0]) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T1]) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T2]) <= 0f) count++;
+            if (imU1 && dic[ElencoSfide.FIELD_RANDOMUSER] == "0" && float.Parse(dic[ElencoSfide.FIELD_U2_T0], CultureInfo.InvariantCulture) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T1], CultureInfo.InvariantCulture) <= 0f && float.Parse(dic[ElencoSfide.FIELD_U2_T2], CultureInfo.InvariantCulture) <= 0f) count++;
         }
         if (numberInvitiMade != null) numberInvitiMade.counter = count;
         // Match Results
@@ -240,8 +244,8 @@ public class ElencoSfide : MonoBehaviour
 			int u1WinCounter = 0;
 			int u2WinCounter = 0;
 			int doneCounter = 0;
-            float t0U1 = float.Parse(dictionary[ElencoSfide.FIELD_U1_T0]);
-            float t0U2 = float.Parse(dictionary[ElencoSfide.FIELD_U2_T0]);
+            float t0U1 = float.Parse(dictionary[ElencoSfide.FIELD_U1_T0], CultureInfo.InvariantCulture);
+            float t0U2 = float.Parse(dictionary[ElencoSfide.FIELD_U2_T0], CultureInfo.InvariantCulture);
             if ((t0U1 > 0 && t0U2 == 0) || (t0U1 == 0 && t0U2 > 0))
             {
                 pallini0.SetValue(1, index);
@@ -278,8 +282,8 @@ public class ElencoSfide : MonoBehaviour
                     doneCounter++;
                 }
 
-            float t1U1 = float.Parse(dictionary[ElencoSfide.FIELD_U1_T1]);
-            float t1U2 = float.Parse(dictionary[ElencoSfide.FIELD_U2_T1]);
+            float t1U1 = float.Parse(dictionary[ElencoSfide.FIELD_U1_T1], CultureInfo.InvariantCulture);
+            float t1U2 = float.Parse(dictionary[ElencoSfide.FIELD_U2_T1], CultureInfo.InvariantCulture);
             if ((t1U1 > 0 && t1U2 == 0) || (t1U1 == 0 && t1U2 > 0))
             {
                 pallini1.SetValue(1, index);
@@ -316,8 +320,8 @@ public class ElencoSfide : MonoBehaviour
                     doneCounter++;
                 }
 
-            float t2U1 = float.Parse(dictionary[ElencoSfide.FIELD_U1_T2]);
-            float t2U2 = float.Parse(dictionary[ElencoSfide.FIELD_U2_T2]);
+            float t2U1 = float.Parse(dictionary[ElencoSfide.FIELD_U1_T2], CultureInfo.InvariantCulture);
+            float t2U2 = float.Parse(dictionary[ElencoSfide.FIELD_U2_T2], CultureInfo.InvariantCulture);
             if ((t2U1 > 0 && t2U2 == 0) || (t2U1 == 0 && t2U2 > 0))
             {
                 pallini2.SetValue(1, index);
@@ -419,7 +423,7 @@ public class ElencoSfide : MonoBehaviour
 			{
 				for(int p = 0;p < avatarSize; p++)
 				{
-					Color cMask = mask[pixelIndex];
+					Color cMask = mask[p * avatarSize + i];
 					if (cMask.a < 1f) 
 					{
 						backup.SetPixel(i,p,cMask);
@@ -432,7 +436,7 @@ public class ElencoSfide : MonoBehaviour
             int row = 0;
             foreach (string fid in userIDs)
             {
-                if (fid.ToLower().Contains(dictionary[FIELD_USERNAME].ToLower()))
+                if (fid.ToLower() == dictionary[FIELD_USERNAME].ToLower())
                     userImages[row] = backup;
                 row++;
             }
@@ -511,9 +515,9 @@ public class ElencoSfide : MonoBehaviour
         GUI.skin = null;
 	}
 
-    void OnApplicationFocus(bool paused)
+    void OnApplicationFocus(bool focused)
     {
-        if (!loading && !paused)
+        if (!loading && focused)
         {
             scrollPosition = new Vector2(0, 0);
           

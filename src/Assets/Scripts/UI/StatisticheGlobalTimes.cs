@@ -1,11 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 [ExecuteInEditMode()]
 public class StatisticheGlobalTimes : MonoBehaviour {
 
-	private string server="http://game-server.example";
+	private string server="https://game-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "chart";
@@ -59,14 +60,15 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 			server = PlayerPrefs.GetString("server",debugserver);
 		}
 		
-        string urlAvatar = (debug ? debugserver : server) + path + methodAvatar + userID;
+        string urlAvatar = (debug ? debugserver : server) + path + methodAvatar + WWW.EscapeURL(userID);
 		
-		urlAvatar += "&u=" + PlayerPrefs.GetString("username","no_user");
-		urlAvatar += "&p=" + PlayerPrefs.GetString("password","nopass");
+		urlAvatar += "&u=" + WWW.EscapeURL(PlayerPrefs.GetString("username","no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password","nopass"));
 		
 		Debug.Log("Contacting :" + (debug ? debugserver : server) + path + methodAvatar + userID);
         //RUN THE URL THROUGH THE WWW CLASS TO DOWNLOAD IT
-        WWW www = new WWW(urlAvatar);
+        WWW www = new WWW(urlAvatar, form);
         yield return www;
      
         //CHECK TO SEE IF THE DOWNLOAD WORKED
@@ -101,7 +103,7 @@ public class StatisticheGlobalTimes : MonoBehaviour {
             iconName = (avatarInfoArray[2]);
         }
 
-		if(iconAddressFB.Length == 0 && iconAddressFB != "0" && iconAddressTW.Length == 0 && iconAddressTW != "0")
+		if((iconAddressFB.Length == 0 || iconAddressFB == "0" || iconAddressFB == "1") && (iconAddressTW.Length == 0 || iconAddressTW == "0" || iconAddressTW == "1"))
 		{
 			Debug.Log("Loading avatar image a" + iconName);
 			userImages[position] = Resources.Load("a" + iconName);
@@ -144,7 +146,7 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 			{
 		 		for(int j = 0;j < avatarSize; j ++)
 		 		{
-					Color pixelMasked = (Color)mask[pixelIndex];
+					Color pixelMasked = (Color)mask[j * avatarSize + i];
 					if(pixelMasked.a < 1)
 					{
 						txMasked.SetPixel(i,j, pixelMasked );
@@ -352,7 +354,7 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 			GUI.Label(pos, userIDs[i].ToString().Length > 2 ? userIDs[i].ToString() : "-",  style);
 			pos.x = recordDisplacementX;
 			string rtime = (string.Compare(records[i] + string.Empty,  "-") == 0) ? "0" : records[i].ToString();
-			rtime = FormatTime(float.Parse(rtime ));
+			rtime = FormatTime(float.Parse(rtime, CultureInfo.InvariantCulture));
 			GUI.Label(pos, rtime,  recordStyle);
 		}
 		

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 [ExecuteInEditMode()]
 public class StatisticheSfide : MonoBehaviour {
 
-	private string server="http://www.game-server.example";
+	private string server="https://www.game-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "stats&u=";
@@ -45,8 +45,9 @@ public class StatisticheSfide : MonoBehaviour {
 			server = PlayerPrefs.GetString("server",debugserver);
 		}
 		
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username","no_user");
-		url += "&p=" + PlayerPrefs.GetString("password","nopass");
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username","no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password","nopass"));
 
 		if (url == null || url.Length == 0)
         {
@@ -55,7 +56,7 @@ public class StatisticheSfide : MonoBehaviour {
 		
 		Debug.Log("Getting Stats from " + (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username","no_user"));
         //RUN THE URL THROUGH THE WWW CLASS TO DOWNLOAD IT
-        WWW www = new WWW(url);
+        WWW www = new WWW(url, form);
         yield return www;
 
         //CHECK TO SEE IF THE DOWNLOAD WORKED

@@ -1,11 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 [ExecuteInEditMode()]
 public class StatisticheUserTimes : MonoBehaviour {
 
-	private string server="http://www.game-server.example";
+	private string server="https://www.game-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "usertimes&u=";
@@ -56,8 +57,9 @@ public class StatisticheUserTimes : MonoBehaviour {
 		{
 			server = PlayerPrefs.GetString("server",debugserver);
 		}
-		url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username","no_user");
-		url += "&p=" + PlayerPrefs.GetString("password","nopass");
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username","no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password","nopass"));
 
 		if (string.IsNullOrEmpty(url))
         {
@@ -66,7 +68,7 @@ public class StatisticheUserTimes : MonoBehaviour {
 		
 		Debug.Log("Getting User records from " + (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username","no_user"));
         //RUN THE URL THROUGH THE WWW CLASS TO DOWNLOAD IT
-        WWW www = new WWW(url);
+        WWW www = new WWW(url, form);
         yield return www;
 
         //CHECK TO SEE IF THE DOWNLOAD WORKED
@@ -88,34 +90,35 @@ public class StatisticheUserTimes : MonoBehaviour {
             yield break;
         }
 		
-        string [] userRecords = www.text.Trim().Replace("\n",string.Empty).Split(';');
+        string [] userRecords = www.text.Trim().Replace("\n",string.Empty).Split(new char[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
 		int counter = 0;
 
 
 		foreach (string record in userRecords)
 		{
-			
-			records.Add(FormatTime(float.Parse(record)));
+			float time;
+			float.TryParse(record, NumberStyles.Float, CultureInfo.InvariantCulture, out time);
+			records.Add(FormatTime(time));
 			
 			switch(counter)
 			{
 				case 0:
-					PlayerPrefs.SetFloat("t0Time",float.Parse(record));
+					PlayerPrefs.SetFloat("t0Time",time);
 					break;
 				case 1:
-					PlayerPrefs.SetFloat("t0RTime",float.Parse(record));
+					PlayerPrefs.SetFloat("t0RTime",time);
 					break;
 				case 2:
-					PlayerPrefs.SetFloat("t1Time",float.Parse(record));
+					PlayerPrefs.SetFloat("t1Time",time);
 					break;
 				case 3:
-					PlayerPrefs.SetFloat("t1RTime",float.Parse(record));
+					PlayerPrefs.SetFloat("t1RTime",time);
 					break;
 				case 4:
-					PlayerPrefs.SetFloat("t2Time",float.Parse(record));
+					PlayerPrefs.SetFloat("t2Time",time);
 					break;
 				case 5:
-					PlayerPrefs.SetFloat("t2RTime",float.Parse(record));
+					PlayerPrefs.SetFloat("t2RTime",time);
 					break;
 				default:
 					break;

@@ -16,6 +16,7 @@ public class GoHomeGUITexture : MonoBehaviour {
 	
 	IEnumerator WaitForSound() {
 		device = PlayerPrefs.GetString("device", "iPad");
+		if (audio && audio.clip) yield return new WaitForSeconds(audio.clip.length);
 		
 		Application.LoadLevel("MenuHome" + device);
 		yield break;

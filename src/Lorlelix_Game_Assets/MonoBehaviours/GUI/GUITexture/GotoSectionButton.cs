@@ -25,11 +25,11 @@ public class GotoSectionButton : MonoBehaviour {
 	public string ERROR_SERVER = "Errore del server, prova tra qualche minuto.";
 	public string ERROR_TOO_FAST_RECHALLENGE = "Non è possibile sfidare nuovamente il giocatore, attendere alcuni minuti.";	
 
-	private string server = "http://www.contest-server.example";
+	private string server = "https://www.contest-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "login&u=";			//username & password
-	public readonly string methodChallenge = "challenge&u=";	//username &p=password &f=friend_username
+	public readonly string methodChallenge = "challenge&u=";	//username &f=friend_username, password in the form
 	
 	public bool debug = false;
 	private string url = string.Empty;
@@ -96,7 +96,9 @@ public class GotoSectionButton : MonoBehaviour {
 		if(server == string.Empty)
 			server = PlayerPrefs.GetString("server", debugserver);
 		
-		url = (debug ? debugserver : server) + path + method + username + "&p=" + password;
+		url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(username);
+		WWWForm form = new WWWForm();
+		form.AddField("p", password);
 		
 		if (string.IsNullOrEmpty(url)) {
             yield break;
@@ -104,7 +106,7 @@ public class GotoSectionButton : MonoBehaviour {
 	
 		Debug.Log("Logging to " + (debug ? debugserver : server) + path + method + username);
 					
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www;
 
 		if ((www.error != null)) {
@@ -140,14 +142,14 @@ public class GotoSectionButton : MonoBehaviour {
 				//right result, no authetication error.
 			} else {
 				PlayerPrefs.SetString("uid", www.text);
-				PlayerPrefs.GetString("logged", "logged");
+				PlayerPrefs.SetString("logged", "logged");
 	
 				PlayerPrefs.SetString("username", username);
 				PlayerPrefs.SetString("password", password);
 				PlayerPrefs.Save();
 				
 				//se no c'è errore
-				if(GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>() != null) {
+				if(GameObject.Find("MESSAGE_MANAGER") != null && GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>() != null) {
 					GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>().Hide();
 				}
 				
@@ -171,8 +173,10 @@ public class GotoSectionButton : MonoBehaviour {
 		if(server == string.Empty)
 			server = PlayerPrefs.GetString("server", debugserver);
 		
-		url = (debug ? debugserver : server) + path + methodChallenge + PlayerPrefs.GetString("username", "no_user") +  "&p=" + PlayerPrefs.GetString("password", "nopass") +
-			"&f=" + friendName;
+		url = (debug ? debugserver : server) + path + methodChallenge + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user")) +
+			"&f=" + WWW.EscapeURL(friendName);
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
 		
 		url += "&r=0";
 
@@ -182,7 +186,7 @@ public class GotoSectionButton : MonoBehaviour {
 	
 		Debug.Log("Sending Challenge to: " + friendName);
 					
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www;
 
 		if ((www.error != null) || string.IsNullOrEmpty(www.text)) {

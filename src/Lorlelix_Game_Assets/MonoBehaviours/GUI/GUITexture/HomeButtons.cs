@@ -14,7 +14,7 @@ public class HomeButtons : MonoBehaviour {
 	public int depth;
 	
 	private bool debug = false;
-	private string server = "http://www.contest-server.example";
+	private string server = "https://www.contest-server.example";
 	public readonly string debugserver = "localhost:8888";
 	public readonly string path = "/lorlelix.php?o=";
 	public readonly string method = "avatar&u=";	//avatar richiede user & password
@@ -72,14 +72,16 @@ public class HomeButtons : MonoBehaviour {
 		if(server == string.Empty)
 			server = PlayerPrefs.GetString("server", debugserver);
 		
-        url = (debug ? debugserver : server) + path + method + PlayerPrefs.GetString("username", "no_user") +  "&p=" + PlayerPrefs.GetString("password", "nopass")
-				+ "&get=" + PlayerPrefs.GetString("username", "no_user");
+        url = (debug ? debugserver : server) + path + method + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"))
+				+ "&get=" + WWW.EscapeURL(PlayerPrefs.GetString("username", "no_user"));
+		WWWForm form = new WWWForm();
+		form.AddField("p", PlayerPrefs.GetString("password", "nopass"));
 		        
         if (string.IsNullOrEmpty(url)) {
             yield break;
         }
 		
-		WWW www = new WWW(url);
+		WWW www = new WWW(url, form);
 		yield return www;
 
 		if ((www.error != null) || string.IsNullOrEmpty(www.text)) {
