@@ -175,7 +175,6 @@ IEnumerator GetAvatar(string username, int position)
 			}
 		
 			Texture2D text2D= www.texture;
-			int pixelIndex=0;
 			Texture2D text2DMasked= new Texture2D(avatarSize,avatarSize, TextureFormat.ARGB32, false);
 			for(int x=0;x<avatarSize;x++)
 			{
@@ -187,7 +186,6 @@ IEnumerator GetAvatar(string username, int position)
 					else
 					text2DMasked.SetPixel(x,y,text2D.GetPixel(x,y));
 					
-					pixelIndex++;
 				}
 			}
 			

@@ -417,7 +417,6 @@ public class ElencoSfide : MonoBehaviour
 				yield break;
 			}
 			Texture2D upTex = www.texture;
-			int pixelIndex = 0;
 			Texture2D backup = new Texture2D(avatarSize,avatarSize, TextureFormat.ARGB32,false);
 			for(int i = 0;i < avatarSize; i++)
 			{
@@ -428,7 +427,6 @@ public class ElencoSfide : MonoBehaviour
 					{
 						backup.SetPixel(i,p,cMask);
 					}else backup.SetPixel(i,p,upTex.GetPixel(i,p));
-					pixelIndex ++;
 				}
 			}
 			backup.Apply();

@@ -138,7 +138,6 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 
 	 		Texture2D tx = www.texture;
 			
-	 		int pixelIndex = 0;
 
 			Texture2D txMasked = new Texture2D(avatarSize,avatarSize,TextureFormat.ARGB32,false);
 
@@ -156,7 +155,6 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 						txMasked.SetPixel(i,j, tx.GetPixel(i,j));
 					}
 					
-					pixelIndex ++;
 				}
 			}
 
