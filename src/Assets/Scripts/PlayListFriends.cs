@@ -158,7 +158,6 @@ public class PlayListFriends : MonoBehaviour {
 				string userName = us.Split(';')[0];
 				string facebookId = us.Split(';')[3];
 				string twitterId = us.Split(';').Length > 4 ? us.Split(';')[4] : string.Empty;
-				string access = us.Split(';').Length > 5 ? us.Split(';')[5] : string.Empty;
 
 				if(filterMode == FriendsFilterMode.FilterModeFB){
 					
@@ -186,8 +185,8 @@ public class PlayListFriends : MonoBehaviour {
 				
 				if(us.Split(';').Length > 5){
 				
-					string accessstr = us.Split(';')[5];
-					GUI.DrawTexture(iconPos, (Texture2D)Resources.Load( "a"+accessstr ));
+					string icon = us.Split(';')[5];
+					GUI.DrawTexture(iconPos, (Texture2D)Resources.Load( "a"+icon ));
 				}
 			
 				pos.x = 0;

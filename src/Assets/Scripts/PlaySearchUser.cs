@@ -181,8 +181,8 @@ public class PlaySearchUser : MonoBehaviour {
 				
 				if(us.Split(';').Length >= 3){
 				
-					string access = us.Split(';')[3];
-					GUI.DrawTexture(iconPos, (Texture2D)Resources.Load( "a"+access ));
+					string icon = us.Split(';')[3];
+					GUI.DrawTexture(iconPos, (Texture2D)Resources.Load( "a"+icon ));
 				}
 				
 				pos.x = 0;

@@ -56,34 +56,34 @@ public class RegistratiButton : MonoBehaviour {
 				
 
 				
-				string errortText = string.Empty;
+				string errorText = string.Empty;
 				
 				if(nome == null || nome.Length == 0)
 				{
-					errortText = nomeError;
-				} else if((cognome == null || cognome.Length == 0) && errortText.Length == 0) {
-					errortText = cognomeError;
-				} else if((email == null || email.Length == 0) && errortText.Length == 0) {
-					errortText = emailError;
+					errorText = nomeError;
+				} else if((cognome == null || cognome.Length == 0) && errorText.Length == 0) {
+					errorText = cognomeError;
+				} else if((email == null || email.Length == 0) && errorText.Length == 0) {
+					errorText = emailError;
 				} else if(email.Length > 0 && !email.Contains("@")) {
-					errortText = emailNoAtError;
-				} else if((username == null || username.Length == 0) && errortText.Length == 0) {
-					errortText = usernameError;
-				} else if((password == null || password.Length == 0) && errortText.Length == 0) {
-					errortText = passwordError;
+					errorText = emailNoAtError;
+				} else if((username == null || username.Length == 0) && errorText.Length == 0) {
+					errorText = usernameError;
+				} else if((password == null || password.Length == 0) && errorText.Length == 0) {
+					errorText = passwordError;
 				} else if(password != null && password.Length < 8) {
-					errortText = passwordLengthError;
+					errorText = passwordLengthError;
 				} else if(!privacy) {
-					errortText = privacyError;
+					errorText = privacyError;
 				}
 				
-				if(errortText.Length > 0)
+				if(errorText.Length > 0)
 				{
 					if(GameObject.Find("MESSAGE_MANAGER") != null)
 					{
 						if(GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>() != null)
 						{
-							GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>().ShowError(errortText);
+							GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>().ShowError(errorText);
 							GUI.EndGroup();
 							return;
 						}
@@ -94,7 +94,7 @@ public class RegistratiButton : MonoBehaviour {
 					}
 				} 
 				
-				if(errortText.Length == 0) StartCoroutine(Register());
+				if(errorText.Length == 0) StartCoroutine(Register());
 			}
     }
     GUI.EndGroup();

@@ -168,11 +168,11 @@ public class RandomTrackChooser : MonoBehaviour
 		if (carObject) carObject.transform.position = (verse==0) ? startingPositionsNormal[selectedTrack].transform.position : startingPositionsReversed[selectedTrack].transform.position; 
 		if (carObject) carObject.transform.rotation = (verse==0) ? startingPositionsNormal[selectedTrack].transform.rotation : startingPositionsReversed[selectedTrack].transform.rotation; 
 		
-		int a2=0;
+		int variant=0;
 		foreach (GameObject t in trackVariants)
 		{
-			t.SetActive(a2 == selectedTrack);
-			a2++;
+			t.SetActive(variant == selectedTrack);
+			variant++;
 		}
 		
 		AudioClip clip = Resources.Load(backgroundMusicName[selectedTrack]) as AudioClip;

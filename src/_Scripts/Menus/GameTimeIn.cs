@@ -66,10 +66,10 @@ public class GameTimeIn : MonoBehaviour {
 		int iSeconds = Mathf.FloorToInt(time - iMinutes * 60);
 		float fMilliseconds = time - Mathf.Floor(time);
 		fMilliseconds = Mathf.Floor(fMilliseconds*1000);
-		string sTenths = "00" + iMinutes.ToString(); sTenths = sTenths.Substring(sTenths.Length-2);
+		string sMinutes = "00" + iMinutes.ToString(); sMinutes = sMinutes.Substring(sMinutes.Length-2);
 		string sSeconds = "00" + iSeconds.ToString(); sSeconds = sSeconds.Substring(sSeconds.Length-2);
 		string sMilliseconds = "000" + fMilliseconds.ToString(); sMilliseconds = sMilliseconds.Substring(sMilliseconds.Length-3);
-		string format = ( sTenths+":"+sSeconds+ ":" + sMilliseconds);
+		string format = ( sMinutes+":"+sSeconds+ ":" + sMilliseconds);
 		return format;
 	}
 	

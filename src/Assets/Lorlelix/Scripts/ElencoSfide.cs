@@ -92,10 +92,10 @@ public class ElencoSfide : MonoBehaviour
         {
             am = GameObject.Find("AVATARS_MANAGER").GetComponent<AvatarsManager>();
         }
-        StartCoroutine(GetStats());
+        StartCoroutine(GetChallenges());
 	}
 	
-	IEnumerator GetStats()
+	IEnumerator GetChallenges()
 	{
 		loading = true;
 		challenges.RemoveRange(0,challenges.Count);
@@ -524,7 +524,7 @@ public class ElencoSfide : MonoBehaviour
 				GameObject.Find("MESSAGE_MANAGER").GetComponent<MessageManager>().ShowServerConnection();
             }
             Debug.Log("CONTACTING SERVER AFTER APPLICATION FOCUS REGAINED");
-            StartCoroutine(GetStats());
+            StartCoroutine(GetChallenges());
         }	
     }
 
