@@ -342,7 +342,7 @@ IEnumerator GetAvatar(string username, int position)
 		
 					// repeater
 					GUI.DrawTexture(
-				        	new Rect(rowStartPosition.x+(usernameDeltaX), rowStartPosition.y+repeaterDeltaY+(rowStartPositionDeltaY*a), (float)scrollRectPosition.width, 2),
+				        	new Rect(rowStartPosition.x+(usernameDeltaX), rowStartPosition.y+repeaterDeltaY+(rowStartPositionDeltaY*a), scrollRectPosition.width, 2),
 			        		repeater, ScaleMode.StretchToFill
 		        		);
 			}

@@ -179,7 +179,7 @@ public class PlayListFriends : MonoBehaviour {
 							audio.Play();
 						}
 						if(GameObject.Find("CHALLENGE_MANAGER") != null && GameObject.Find("CHALLENGE_MANAGER").GetComponent<ChallengeManager>() != null){
-							GameObject.Find("CHALLENGE_MANAGER").GetComponent<ChallengeManager>().ChallengeUser(us.Split(';')[0].ToString());
+							GameObject.Find("CHALLENGE_MANAGER").GetComponent<ChallengeManager>().ChallengeUser(us.Split(';')[0]);
 						}
 					}
 				

@@ -176,7 +176,7 @@ public class PlaySearchUser : MonoBehaviour {
 					if( audio ){
 						audio.Play();
 					}
-					StartCoroutine(ChallengeUser(us.Split(';')[0].ToString()));
+					StartCoroutine(ChallengeUser(us.Split(';')[0]));
 				}
 				
 				if(us.Split(';').Length >= 3){

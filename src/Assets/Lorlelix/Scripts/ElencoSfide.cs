@@ -380,10 +380,10 @@ public class ElencoSfide : MonoBehaviour
         string iconAddressTW = string.Empty;
         string iconName = string.Empty;
         string avatarInfo = string.Empty;
-        if (dictionary[FIELD_FBID].ToString().Length > 1) 
+        if (dictionary[FIELD_FBID].Length > 1) 
             iconAddressFB = dictionary[FIELD_FBID];
 		else
-        if (dictionary[FIELD_TWID].ToString().Length > 1) 
+        if (dictionary[FIELD_TWID].Length > 1) 
             iconAddressTW = dictionary[FIELD_TWID];
         else
             iconName = dictionary[FIELD_ICON];
@@ -445,7 +445,7 @@ public class ElencoSfide : MonoBehaviour
 	{
         GUI.skin = skin;
         GUI.depth = depth;
-        GUI.BeginGroup((Screen.width == 1280 && Screen.height == 800 && StatusBarShift) ? new Rect(0, (float)(ShiftToTop?12:24), Screen.width, Screen.height) : new Rect(0,0,Screen.width,Screen.height));
+        GUI.BeginGroup((Screen.width == 1280 && Screen.height == 800 && StatusBarShift) ? new Rect(0, ShiftToTop?12:24, Screen.width, Screen.height) : new Rect(0,0,Screen.width,Screen.height));
         if (challenges.Count > 0)
 		{
 			scrollPosition = GUI.BeginScrollView (scrollRectPosition,scrollPosition, scrollRect);
@@ -476,7 +476,7 @@ public class ElencoSfide : MonoBehaviour
 					{
                         if (audio) audio.Play();
 						PlayerPrefs.SetString("challenge",challengesArray[challengeIndex]);
-						PlayerPrefs.SetString("session",(challenges[challengeIndex] as Dictionary<string,string>)[FIELD_SESSION].ToString());
+						PlayerPrefs.SetString("session",(challenges[challengeIndex] as Dictionary<string,string>)[FIELD_SESSION]);
                         PlayerPrefs.SetString("showchallenge", "1");
 						PlayerPrefs.Save();
 						Debug.Log ("Showing details for challenge:" + challengesArray[challengeIndex]);

@@ -145,7 +145,7 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 			{
 		 		for(int j = 0;j < avatarSize; j ++)
 		 		{
-					Color pixelMasked = (Color)mask[j * avatarSize + i];
+					Color pixelMasked = mask[j * avatarSize + i];
 					if(pixelMasked.a < 1)
 					{
 						txMasked.SetPixel(i,j, pixelMasked );
@@ -236,8 +236,8 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 			{
 				
 				records.Add(values[0] == "0" ? "-" : values[0]);
-				userIDs.Add(values[1].ToString().Split(';')[0]);
-				userInformations.Add(values[1].ToString().Split(';')[1]);
+				userIDs.Add(values[1].Split(';')[0]);
+				userInformations.Add(values[1].Split(';')[1]);
 				userImages.Add(Resources.Load("a0"));
 			}
 		}
@@ -285,7 +285,7 @@ public class StatisticheGlobalTimes : MonoBehaviour {
 			}
 			else
 			{
-				userImages[counter] = tx as Texture2D;
+				userImages[counter] = tx;
 				Debug.Log("Getting CACHED Avatar for:" + uid);
 			}
 		
