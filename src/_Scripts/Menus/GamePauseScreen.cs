@@ -138,35 +138,35 @@ public class GamePauseScreen : MonoBehaviour {
 		
 		if(challenge.Length > 22){
 			Debug.Log("CHALLENGE DETAILS: " + PlayerPrefs.GetString("challenge", string.Empty));
-			data.Add("u1", challenge[currentItem++]);
-			data.Add("username", challenge[currentItem++]);
-			data.Add("userid", challenge[currentItem++]);
-			data.Add("fbID", challenge[currentItem++]);
-			data.Add("twID", challenge[currentItem++]);
-			data.Add("icon", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_FRIEND_IS_U1, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_USERNAME, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_USERID, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_FBID, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TWID, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_ICON, challenge[currentItem++]);
 			
-			data.Add("u1_t0", challenge[currentItem++]);
-			data.Add("u1_t1", challenge[currentItem++]);
-			data.Add("u1_t2", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_U1_T0, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_U1_T1, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_U1_T2, challenge[currentItem++]);
 			
-			data.Add("u2_t0", challenge[currentItem++]);
-			data.Add("u2_t1", challenge[currentItem++]);
-			data.Add("u2_t2", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_U2_T0, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_U2_T1, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_U2_T2, challenge[currentItem++]);
 			
-			data.Add("track_t0", challenge[currentItem++]);
-			data.Add("track_t1", challenge[currentItem++]);
-			data.Add("track_t2", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK0, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK1, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK2, challenge[currentItem++]);
 			
-			data.Add("track_dir0", challenge[currentItem++]);
-			data.Add("track_dir1", challenge[currentItem++]);
-			data.Add("track_dir2", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK_VERSE0, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK_VERSE1, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK_VERSE2, challenge[currentItem++]);
 			
-			data.Add("track_sky0", challenge[currentItem++]);
-			data.Add("track_sky1", challenge[currentItem++]);
-			data.Add("track_sky2", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK_SKY0, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK_SKY1, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_TRACK_SKY2, challenge[currentItem++]);
 			
-			data.Add("match_randomuser", challenge[currentItem++]);
-			data.Add("match_session", challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_RANDOMUSER, challenge[currentItem++]);
+			data.Add(ElencoSfide.FIELD_SESSION, challenge[currentItem++]);
 		}
 		
 		if(server == string.Empty)
