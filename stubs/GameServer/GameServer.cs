@@ -140,9 +140,9 @@ public class GameServer
 
 	static int ToInt(string s, int fallback) => int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) && v > 0 ? Math.Min(v, 2048) : fallback;
 
-	static string F(float f) => f.ToString(CultureInfo.InvariantCulture);
+	static string FloatText(float f) => f.ToString(CultureInfo.InvariantCulture);
 
-	static string I(int i) => i.ToString(CultureInfo.InvariantCulture);
+	static string IntText(int i) => i.ToString(CultureInfo.InvariantCulture);
 
 	static byte[] Picture(int w, int h)
 	{
@@ -191,7 +191,7 @@ public class GameServer
 			if (Get(q, "u").Length == 0 || Get(q, "p").Length == 0)
 				return "-1";
 			me = Auth(q);
-			return me == null ? "-2" : I(me.id);
+			return me == null ? "-2" : IntText(me.id);
 		case "lostpassword":
 			me = Find(Get(q, "u"));
 			if (me != null)
@@ -246,12 +246,12 @@ public class GameServer
 			}
 		case "usertimes":
 			me = Auth(q);
-			return me == null ? "" : string.Join(";", Enumerable.Range(0, 6).Select(k => F(Best(k, me.username, out _))));
+			return me == null ? "" : string.Join(";", Enumerable.Range(0, 6).Select(k => FloatText(Best(k, me.username, out _))));
 		case "chart":
 			return string.Join("#", Enumerable.Range(0, 6).Select(k =>
 			{
 				float best = Best(k, null, out string who);
-				return best == 0 ? "0^0" : F(best) + "^" + who + ";" + Find(who).id;
+				return best == 0 ? "0^0" : FloatText(best) + "^" + who + ";" + Find(who).id;
 			}));
 		case "trophies":
 			me = Auth(q);
@@ -282,10 +282,10 @@ public class GameServer
 			return "-6";
 		if (players.Values.Any(p => p.email.Equals(email, StringComparison.OrdinalIgnoreCase)))
 			return "-7";
-		Player np = new Player { id = players.Count + 1, username = u, password = pw, email = email,
+		Player player = new Player { id = players.Count + 1, username = u, password = pw, email = email,
 			nome = Get(q, "nome"), cognome = Get(q, "cognome"), commercial = Get(q, "commercial") == "1" };
-		players[u] = np;
-		return I(np.id);
+		players[u] = player;
+		return IntText(player.id);
 	}
 
 	string Challenge(Dictionary<string, string> q)
@@ -328,10 +328,10 @@ public class GameServer
 				continue;
 			bool meIsU1 = m.u1 == me.username;
 			Player friend = Find(meIsU1 ? m.u2 : m.u1);
-			IEnumerable<string> f = new[] { meIsU1 ? "0" : "1", friend.username, I(friend.id), friend.fbid, friend.twimg, I(friend.icon) }
-				.Concat(m.t1.Select(F)).Concat(m.t2.Select(F)).Concat(m.track.Select(I)).Concat(m.dir.Select(I)).Concat(m.sky.Select(I))
-				.Concat(new[] { m.random ? "1" : "0", m.session, m.time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), I(m.points), m.winner });
-			rows.Add(string.Join(";", f));
+			IEnumerable<string> fields = new[] { meIsU1 ? "0" : "1", friend.username, IntText(friend.id), friend.fbid, friend.twimg, IntText(friend.icon) }
+				.Concat(m.t1.Select(FloatText)).Concat(m.t2.Select(FloatText)).Concat(m.track.Select(IntText)).Concat(m.dir.Select(IntText)).Concat(m.sky.Select(IntText))
+				.Concat(new[] { m.random ? "1" : "0", m.session, m.time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), IntText(m.points), m.winner });
+			rows.Add(string.Join(";", fields));
 		}
 		return string.Join("#", rows);
 	}
