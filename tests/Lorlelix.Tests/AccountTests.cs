@@ -37,7 +37,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J08_Registration()
+	public void Registration()
 	{
 		Register("mario");
 		Messages();
@@ -86,7 +86,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J09_TypedFieldFilteringAndShowPassword()
+	public void TypedFieldFilteringAndShowPassword()
 	{
 		(Action<InputTextField> kind, string kept)[] kinds =
 		{
@@ -124,7 +124,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J10_Login()
+	public void Login()
 	{
 		Register("mario");
 		Messages();
@@ -161,7 +161,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J11_LostPassword()
+	public void LostPassword()
 	{
 		Register("mario");
 		Messages();
@@ -174,7 +174,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J12_Logout()
+	public void Logout()
 	{
 		LogIn("mario");
 		PlayerPrefs.SetString("email", "mario@mail.example");
@@ -193,7 +193,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J13_AccountLabelsInSettings()
+	public void AccountLabelsInSettings()
 	{
 		Driver.Scene("MenuSettingsiPad", () => Add<SettingsAccountLabels>("ACCOUNT", s =>
 		{
@@ -207,7 +207,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J14_ChoiceOfControls()
+	public void ChoiceOfControls()
 	{
 		Texture2D[] com = { Tex(), Tex(), Tex() };
 		Rect previous = new Rect(20, 600, 60, 40), next = new Rect(900, 600, 60, 40);
@@ -228,7 +228,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J15_MusicAndEffectsVolume()
+	public void MusicAndEffectsVolume()
 	{
 		MenuManager menu = Add<MenuManager>("MENU_MANAGER", m => m.gameObject.AddComponent<AudioSource>());
 		Texture2D knob = Tex(20, 40);
@@ -259,7 +259,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J16_FacebookAndTwitterAccount()
+	public void FacebookAndTwitterAccount()
 	{
 		Social();
 		FacebookAndroid.accountId = "100001";
@@ -293,7 +293,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J17_ShareOnFacebookAndTwitter()
+	public void ShareOnFacebookAndTwitter()
 	{
 		SocialManager social = Social();
 		Add<TrophyManagement>("TROPHY_MANAGER", t => t.trophies = new[] { "Pilota:played:1" });
@@ -319,7 +319,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J18_ContestEntry()
+	public void ContestEntry()
 	{
 		Register("mario");
 		LogIn("mario");
@@ -343,7 +343,7 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void J19_FirstRegistrationScreenSketch()
+	public void FirstRegistrationScreenSketch()
 	{
 		Driver.Scene("MenuFirstScreenSceneiPad", () => Add<RegistrationForm>("FORM", f => f.rectShowPassword = At));
 		Driver.Scene("MenuRegistrazioneiPad", () => { });

@@ -57,7 +57,7 @@ public class MatchTests : MatchGame
 	static readonly string[] nextLap = { "lastTrack", "lastTrackVerse", "lastTrackSky" };
 
 	[Fact]
-	public void J24_ListOfMyChallenges()
+	public void ListOfMyChallenges()
 	{
 		Players("mario", "luigi", "peach", "toad", "wario", "yoshi");
 		server.players["luigi"].fbid = "123";
@@ -157,7 +157,7 @@ public class MatchTests : MatchGame
 	static void Pick(string name) { Driver.Click(Driver.drawn.Find(d => d.text == name).rect); }
 
 	[Fact]
-	public void J25_ChallengeAFriend()
+	public void ChallengeAFriend()
 	{
 		Players("mario", "luigi", "peach", "toad");
 		server.players["luigi"].fbid = "123";
@@ -200,7 +200,7 @@ public class MatchTests : MatchGame
 	}
 
 	[Fact]
-	public void J26_SearchAnOpponent()
+	public void SearchAnOpponent()
 	{
 		Players("mario", "luigi", "lucia", "peach");
 		LogIn("mario");
@@ -236,7 +236,7 @@ public class MatchTests : MatchGame
 	}
 
 	[Fact]
-	public void J27_RandomOpponent()
+	public void RandomOpponent()
 	{
 		Players("mario", "luigi");
 		LogIn("mario");
@@ -324,7 +324,7 @@ public class MatchTests : MatchGame
 	[InlineData("peach", "mario", "30 50 30", "40 40 40", "00:30:000 00:50:000 00:30:000 00:40:000 00:40:000 00:40:000", "GRGRGR", "10 0", "010101", -1)]
 	[InlineData("mario", "toad", "45 50", "45", "00:45:000 00:50:000 00:00:000 00:45:000 00:00:000 00:00:000", "GY-GY-", "0 0", "001010", 1)]
 	[InlineData("mario", "toad", "45", "", "00:45:000 00:00:000 00:00:000 00:00:000 00:00:000 00:00:000", "Y--Y--", "0 0", "001010", 0)]
-	public void J28_MatchDetails(string u1, string u2, string laps1, string laps2, string records, string lights, string points, string shown, int next)
+	public void MatchDetails(string u1, string u2, string laps1, string laps2, string records, string lights, string points, string shown, int next)
 	{
 		Players(u1, u2);
 		string s = Challenge(u1, u2);
@@ -365,7 +365,7 @@ public class MatchTests : MatchGame
 	}
 
 	[Fact]
-	public void J29_PlayTheNextLap()
+	public void PlayTheNextLap()
 	{
 		string s = Chosen(new[] { 40f }, 45);
 		FinePartita f = Details();
@@ -384,7 +384,7 @@ public class MatchTests : MatchGame
 	}
 
 	[Fact]
-	public void J30_Rematch()
+	public void Rematch()
 	{
 		Chosen(new[] { 40f, 40f }, 50, 50);
 		Messages();
@@ -408,7 +408,7 @@ public class MatchTests : MatchGame
 	}
 
 	[Fact]
-	public void J31_ForfeitAMatch()
+	public void ForfeitAMatch()
 	{
 		string s = Chosen(new[] { 40f });
 		PopupYesNo popup = Add<PopupYesNo>("POPUP_MANAGER", p =>

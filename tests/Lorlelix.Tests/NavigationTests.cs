@@ -36,7 +36,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J01_ServerSettingAndAdReport()
+	public void ServerSettingAndAdReport()
 	{
 		Application.platform = RuntimePlatform.Android;
 		Add<ServerInitializations>("SERVER_INIT");
@@ -45,7 +45,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J02_ResetOfAllUserData()
+	public void ResetOfAllUserData()
 	{
 		LogIn("mario");
 		PlayerPrefs.SetInt("avatar", 3);
@@ -55,7 +55,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J03_MenuMusicAcrossScenes()
+	public void MenuMusicAcrossScenes()
 	{
 		MenuManager first = Menu();
 		Assert.Equal(1f, first.audio.volume);
@@ -75,7 +75,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J05_ServerReachabilityAtStart()
+	public void ServerReachabilityAtStart()
 	{
 		Messages();
 		ConnectionManager connection = Add<ConnectionManager>("CONNECTION_MANAGER");
@@ -88,7 +88,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J06_ContestStarted()
+	public void ContestStarted()
 	{
 		Messages();
 		ConnectionManager connection = Add<ConnectionManager>("CONNECTION_MANAGER");
@@ -103,7 +103,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J07_YesNoPopup()
+	public void YesNoPopup()
 	{
 		Caller caller = Add<Caller>("CALLER");
 		PopupYesNo popup = Add<PopupYesNo>("POPUP", p =>
@@ -130,7 +130,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J20_HomeMenu()
+	public void HomeMenu()
 	{
 		Register("mario");
 		LogIn("mario");
@@ -152,7 +152,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J21_GoToASection()
+	public void GoToASection()
 	{
 		Driver.Load("MenuPlaySceneiPad");
 		CheckBoxToggle box = Add<CheckBoxToggle>("CHECK", c => c.status = true);
@@ -185,7 +185,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void J22_OpenAWebPage()
+	public void OpenAWebPage()
 	{
 		Add<GotoURLButton>("URL", b => { b.position = At; b.url = "http://www.racechallenge.example/regolamento"; });
 		Press(() => At);
@@ -195,7 +195,7 @@ public class NavigationTests : GameTest
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void J23_ShowAndHidePanels(bool hideParent)
+	public void ShowAndHidePanels(bool hideParent)
 	{
 		GameObject parent = new GameObject("INFO");
 		parent.SetActive(false);

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// the race (J38-J52): the levels track1..track3 hold the game scene as the race scripts find it; the managers come from the menus
+// the race: the levels track1..track3 hold the game scene as the race scripts find it; the managers come from the menus
 public class RaceTests : GameTest
 {
 	readonly List<GameObject> made = new List<GameObject>();
@@ -169,7 +169,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J38_RaceSetUpAndCountdown()
+	public void RaceSetUpAndCountdown()
 	{
 		PlayerPrefs.SetFloat("music", 0.4f);
 		Race(1, 0, 1);
@@ -222,7 +222,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J39_WrongWayWarning()
+	public void WrongWayWarning()
 	{
 		Race();
 		Lap(true);
@@ -231,7 +231,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J40_LapTimingAndFinish()
+	public void LapTimingAndFinish()
 	{
 		Race();
 		Driver.TriggerExit(detector.gameObject, wheels);	// off the start: the clock runs
@@ -267,7 +267,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J41_LapTimeSent()
+	public void LapTimeSent()
 	{
 		Race();
 		PlayerPrefs.SetFloat("lastTrackTimer", 65.0625f);
@@ -300,7 +300,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J42_PauseAndQuitARace()
+	public void PauseAndQuitARace()
 	{
 		Race();
 		Driver.TriggerExit(detector.gameObject, wheels);
@@ -332,7 +332,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J43_AppPausedDuringARace()
+	public void AppPausedDuringARace()
 	{
 		Race();
 		Driver.TriggerExit(detector.gameObject, wheels);
@@ -352,7 +352,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J44_ChangeCamera()
+	public void ChangeCamera()
 	{
 		Race();
 		CarCamerasController cameras = Camera.main.GetComponent<CarCamerasController>();
@@ -368,7 +368,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J45_RestartOrChangeTrack()
+	public void RestartOrChangeTrack()
 	{
 		Race();
 		GameObject first = car;
@@ -389,7 +389,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J46_DistanceDriven()
+	public void DistanceDriven()
 	{
 		Pedometer meter = Add<Pedometer>("lorlelix", p => p.gameObject.AddComponent<Rigidbody>());
 		meter.rigidbody.velocity = new Vector3(5, 0, 0);
@@ -406,7 +406,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J47_CarShakingBySpeed()
+	public void CarShakingBySpeed()
 	{
 		Drivetrain car = Add<Drivetrain>("lorlelix", d =>
 		{
@@ -427,7 +427,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J48_ArrowsBlink()
+	public void ArrowsBlink()
 	{
 		Renderer arrow = Add<Renderer>("ARROW", r => r.material.color = new Color(1, 0.8f, 0));
 		arrow.gameObject.AddComponent<ArrowsAnimation>();
@@ -440,7 +440,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J49_OrbitingSceneryAndIntroCamera()
+	public void OrbitingSceneryAndIntroCamera()
 	{
 		Transform target = new GameObject("TARGET").transform;
 		ZeppelinAnimation zeppelin = Add<ZeppelinAnimation>("ZEPPELIN", z => { z.target = target; z.transform.position = new Vector3(10, 0, 0); });
@@ -466,7 +466,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J50_PlaneAndShadowFollowTheCar()
+	public void PlaneAndShadowFollowTheCar()
 	{
 		Transform shadow = new GameObject("SHADOW").transform;
 		shadow.position = new Vector3(0, -1, 0);
@@ -482,7 +482,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void J51_CarDarkensInTunnels()
+	public void CarDarkensInTunnels()
 	{
 		Material body = new Material();
 		DarkenCarOnEnter tunnel = Add<DarkenCarOnEnter>("TUNNEL", t => { t.scoccaMaterial = body; t.destColor = new Color(0.1f, 0.1f, 0.1f); });
@@ -497,7 +497,7 @@ public class RaceTests : GameTest
 	[InlineData(RuntimePlatform.Android, 1280, 800, 300)]	// tablet: over 1000 pixels
 	[InlineData(RuntimePlatform.Android, 800, 480, 200)]
 	[InlineData(RuntimePlatform.IPhonePlayer, 1024, 768, 100)]	// not Android: the size of its CurrentDevice (iPad)
-	public void J52_GuiTexturesSizedForTheDevice(RuntimePlatform platform, int width, int height, float size)
+	public void GuiTexturesSizedForTheDevice(RuntimePlatform platform, int width, int height, float size)
 	{
 		Application.platform = platform;
 		Screen.width = width;

@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests : GameTest
 {
 	[Fact]
-	public void J04_MessagesToThePlayer()
+	public void MessagesToThePlayer()
 	{
 		MessageManager messages = Messages();
 		messages.ShowError("Could not connect to host");

@@ -11,7 +11,7 @@ public class StatisticsTests : MatchGame
 	static int Slot(Match m, int lap) { return m.track[lap] * 2 + 1 - m.dir[lap]; }
 
 	[Fact]
-	public void J32_MyMatchStatistics()
+	public void MyMatchStatistics()
 	{
 		Players("mario", "luigi", "peach");
 		string s = Challenge("mario", "luigi");
@@ -39,7 +39,7 @@ public class StatisticsTests : MatchGame
 	}
 
 	[Fact]
-	public void J33_MyBestTimes()
+	public void MyBestTimes()
 	{
 		Players("mario", "luigi");
 		float[] laps = { 40.5f, 50.25f, 61.125f };
@@ -63,7 +63,7 @@ public class StatisticsTests : MatchGame
 	}
 
 	[Fact]
-	public void J34_GlobalChart()
+	public void GlobalChart()
 	{
 		Players("mario", "luigi");
 		server.players["mario"].fbid = "123";
@@ -95,7 +95,7 @@ public class StatisticsTests : MatchGame
 	}
 
 	[Fact]
-	public void J35_FriendsChart()
+	public void FriendsChart()
 	{
 		Players("mario", "luigi", "peach");
 		server.players["luigi"].fbid = "123";
@@ -132,7 +132,7 @@ public class StatisticsTests : MatchGame
 	}
 
 	[Fact]
-	public void J36_TrophyRoom()
+	public void TrophyRoom()
 	{
 		Texture2D cup = Tex();
 		Driver.Scene("MenuTrophyRoomSceneiPad", () => Add<TrophyList>("TROPHIES", t =>
@@ -161,7 +161,7 @@ public class StatisticsTests : MatchGame
 	}
 
 	[Fact]
-	public void J37_TrophiesEarnedByRacing()
+	public void TrophiesEarnedByRacing()
 	{
 		Players("mario");
 		LogIn("mario");
